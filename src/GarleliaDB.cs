@@ -1,0 +1,9 @@
+namespace PelbeLix
+{
+	public class GarleliaDB
+	{
+		public GarleliaDB()
+		{
+		}
+	}
+}
