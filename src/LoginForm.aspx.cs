@@ -17,8 +17,6 @@ namespace PelbeLix
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			// Runs on every load, postbacks included.
-			this.Page.RegisterHiddenField("__EVENTTARGET","Login");
 		}
 
 		private void OnLogin(object sender, System.EventArgs e)

@@ -20,7 +20,7 @@ namespace PelbeLix
 	public class serverconfig: System.Web.UI.Page 
 	{
 		protected System.Web.UI.WebControls.Label Label1;
-		protected Menu NavMenu;
+		protected skmMenu.Menu NavMenu;
 		protected LinkButton SaveButton;
 		protected Label ServerConfigSubTitleLabel;
 		protected Label IssuerCertLabel;

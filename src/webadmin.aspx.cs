@@ -9,7 +9,6 @@ namespace PelbeLix
 	using Microsoft.Web.UI.WebControls;
 	using System.ServiceProcess;
 	using skmMenu;
-	using ColumnEntryUsageExample;
 	/// <summary>
 	///		Summary description for webadmin.
 	///	</summary>
