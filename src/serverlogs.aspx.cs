@@ -25,6 +25,8 @@ namespace PelbeLix
 			BMFTPRealTimeStats.CServerClass ServerApps = new BMFTPRealTimeStats.CServerClass();
 			object[] strLogs = (object[])(object)ServerApps.GetServerLogs();
 
+			// The box posts its old text back, so it is emptied before the logs are read into it.
+			ServerLogsTextBox.Text = "";
 			// Each element is cast to String, so a non-string entry throws InvalidCastException.
 			foreach (String strLog in strLogs)
 				ServerLogsTextBox.Text += strLog + "\r\n";

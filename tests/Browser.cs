@@ -20,6 +20,20 @@ public sealed class Page
 	}
 
 	public bool Disabled(string id) => Tag(id).ContainsKey("disabled");
+
+	/// <summary>The __doPostBack target of the link with this text in the first table row holding rowText.</summary>
+	public string LinkTarget(string rowText, string linkText)
+	{
+		foreach (Match row in Regex.Matches(Html, "<tr.*?</tr>", RegexOptions.Singleline))
+		{
+			if (!row.Value.Contains(rowText))
+				continue;
+			var link = Regex.Match(row.Value, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\"[^>]*>" + Regex.Escape(linkText) + "<");
+			if (link.Success)
+				return link.Groups[1].Value;
+		}
+		throw new InvalidOperationException("no link " + linkText + " in a row with " + rowText);
+	}
 }
 
 /// <summary>
