@@ -5,14 +5,17 @@
 # server stand-in's state file; unless it is set, a scratch copy of stubs/state.xml is used.
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
-site=${SITE_DIR:-$here/src}
+site=$here/src
 port=${1:-8080}
 scratch=$(mktemp -d)
+# nginx's workers (user nobody when started as root) keep request bodies in it.
+chmod 755 "$scratch"
 if [ -z "$FTPSERVER_STATE" ]; then
 	cp "$here/stubs/state.xml" "$scratch/state.xml"
 	export FTPSERVER_STATE=$scratch/state.xml
 fi
-export MONO_IOMAP=all
+# Mono compiles the pages under TMPDIR; a folder of its own keeps sites apart.
+export TMPDIR=$scratch
 fcgi=$(python3 -c 'import socket;s=socket.socket();s.bind(("127.0.0.1",0));print(s.getsockname()[1])')
 mkdir -p "$scratch/tmp"
 cat > "$scratch/nginx.conf" <<CONF

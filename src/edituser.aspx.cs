@@ -291,16 +291,16 @@ namespace PelbeLix
 			FolderPathLabel.Enabled = FolderAliasLabel.Enabled = true;
 			FolderPathLabel.Visible = FolderAliasLabel.Visible = true;
 			FolderPermissionsLabel.Visible = true;
-			ListFolderPermCheckbox.Enabled = true;
-			CreateSubFolderPermCheckbox.Enabled = true;
-			DeleteSubFolderPermCheckbox.Enabled = true;
-			DenyFolderAccessPermCheckbox.Enabled = true;
-			ReadFilesPermCheckbox.Enabled = true;
-			WriteFilesPermCheckbox.Enabled = true;
-			RenameFilesPermCheckbox.Enabled = true;
-			DeleteFilesPermCheckbox.Enabled = true;
-			ResumeFileTransfersPermCheckbox.Enabled = true;
-			PassDownFlagsPermCheckbox.Enabled = true;
+			ListFolderPermCheckbox.Enabled = ListFolderPermCheckbox.Visible = true;
+			CreateSubFolderPermCheckbox.Enabled = CreateSubFolderPermCheckbox.Visible = true;
+			DeleteSubFolderPermCheckbox.Enabled = DeleteSubFolderPermCheckbox.Visible = true;
+			DenyFolderAccessPermCheckbox.Enabled = DenyFolderAccessPermCheckbox.Visible = true;
+			ReadFilesPermCheckbox.Enabled = ReadFilesPermCheckbox.Visible = true;
+			WriteFilesPermCheckbox.Enabled = WriteFilesPermCheckbox.Visible = true;
+			RenameFilesPermCheckbox.Enabled = RenameFilesPermCheckbox.Visible = true;
+			DeleteFilesPermCheckbox.Enabled = DeleteFilesPermCheckbox.Visible = true;
+			ResumeFileTransfersPermCheckbox.Enabled = ResumeFileTransfersPermCheckbox.Visible = true;
+			PassDownFlagsPermCheckbox.Enabled = PassDownFlagsPermCheckbox.Visible = true;
 			UpdateFolderBtn.Visible = UpdateFolderBtn.Enabled = true;
 			DeleteFolderBtn.Visible = DeleteFolderBtn.Enabled = true;
 		}

@@ -30,8 +30,8 @@ namespace PelbeLix
         /// </summary>
         private string[] months = {"Jan","Feb","Mar","Apr","May","Jun","Jul","Aug","Sep","Oct","Nov","Dec"};
         /// <summary>
-        /// Month number (1 to 12) mapped to its day count, taken from the current year rather than
-        /// from the selected date, and sizing the monthly arrays and loops.
+        /// Month number (1 to 12) mapped to its day count in the selected date's year, sizing the
+        /// monthly arrays and loops.
         /// </summary>
         private Hashtable month_ht = new Hashtable();
 
@@ -94,7 +94,7 @@ namespace PelbeLix
             // handlers that read it run after Load.
             for(int i=1;i<=12;i++)
             {
-                month_ht[i] = DateTime.DaysInMonth(DateTime.Now.Year,i);
+                month_ht[i] = DateTime.DaysInMonth(StatsCalendarPopup.SelectedDate.Year,i);
             }
 
 			if( CheckAuthentication() )

@@ -30,12 +30,14 @@ namespace System.ServiceProcess
 			get { return (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), Store.Read(r => (string)Service(r).Attribute("Status"))); }
 		}
 
+		// The FTP server comes online with the service when its settings say so.
 		public void Start()
 		{
 			Store.Change(r =>
 			{
 				Service(r).SetAttributeValue("Status", ServiceControllerStatus.Running.ToString());
 				r.Element("server").SetAttributeValue("StartTime", DateTime.Now);
+				r.Element("server").SetAttributeValue("IsOnline", (bool?)r.Element("settings").Attribute("AutoActivateOnStartup") ?? false);
 			});
 		}
 

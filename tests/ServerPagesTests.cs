@@ -30,7 +30,7 @@ public class ServerPagesTests
 			"TimeZone W. Europe Standard Time", "Connected Users " + clients, "Data Downloaded 5.10 GB", "Data Uploaded 717.00 MB",
 			"Files Downloaded 1843", "Files Uploaded 312", "Current Download Bandwidth 845.30 KB/s", "Peak Download Bandwidth 4.11 MB/s" })
 			Assert.Contains(row, text);
-		Assert.Matches(@"Uptime \d+\.\d\d:\d\d:\d\d", text);
+		Assert.Matches(@"Uptime (\d+\.)?\d\d:\d\d:\d\d", text);
 	}
 
 	[Fact]
@@ -68,13 +68,14 @@ public class ServerPagesTests
 		Assert.Contains("Server State Offline", page.Text);
 		Assert.False(page.Disabled("OnlineBtn"));
 		Assert.True(page.Disabled("OfflineBtn") && page.Disabled("SiteOpenBtn") && page.Disabled("SiteCloseBtn"));
-		var home = browser.Get("default.aspx");
-		browser.Post(home, "StopServiceBtn");
-		Assert.True(browser.Get("ServerStatusLabel.aspx").Disabled("OnlineBtn"));
-		browser.Post(browser.Get("default.aspx"), "StartServiceBtn");
-		page = browser.Post(browser.Get("ServerStatusLabel.aspx"), button: "OnlineBtn");
+		page = browser.Post(page, button: "OnlineBtn");
 		Assert.Contains("Server State Online", page.Text);
 		Assert.True(page.Disabled("OnlineBtn"));
+		browser.Post(browser.Get("default.aspx"), "StopServiceBtn");
+		page = browser.Get("ServerStatusLabel.aspx");
+		Assert.Contains("Server State Offline", page.Text);
+		Assert.True(page.Disabled("OnlineBtn"));
+		browser.Post(browser.Get("default.aspx"), "StartServiceBtn");
 	}
 
 	[Fact]
