@@ -30,10 +30,6 @@ public class ServerConfigTests
 	static string Selected(Page page, string id) =>
 		Regex.Match(page.Html, "id=\"" + id + "\"[^>]*>.*?<option selected=\"selected\" value=\"([^\"]*)\"", RegexOptions.Singleline).Groups[1].Value;
 
-	static string Link(Page page, string rowText, string text) =>
-		Regex.Match(page.Html, "<tr>(?:(?!</tr>).)*" + Regex.Escape(rowText) + "(?:(?!</tr>).)*__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\">" + text + "<",
-			RegexOptions.Singleline).Groups[1].Value;
-
 	static string[] EditNames(Page page, string grid, string tag) =>
 		Regex.Matches(page.Html, "<" + tag + " [^>]*name=\"(" + grid + "\\$[^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
 
@@ -136,19 +132,19 @@ public class ServerConfigTests
 		var page = Open(out var browser);
 		page = browser.Post(page, button: add);
 		Assert.Contains("new.domain.entry.edit.me " + newType, page.Text);
-		page = browser.Post(page, Link(page, "new.domain.entry.edit.me", "Edit"));
-		page = browser.Post(page, Link(page, "new.domain.entry.edit.me", "Cancel"));
+		page = browser.Post(page, page.LinkTarget("new.domain.entry.edit.me", "Edit"));
+		page = browser.Post(page, page.LinkTarget("new.domain.entry.edit.me", "Cancel"));
 		Assert.Empty(EditNames(page, grid, "input"));
-		page = browser.Post(page, Link(page, "new.domain.entry.edit.me", "Edit"));
-		page = browser.Post(page, Link(page, "new.domain.entry.edit.me", "Update"),
-			fields: new() { [EditNames(page, grid, "input")[0]] = "*.h6.example", [EditNames(page, grid, "select")[0]] = type });
-		Assert.Contains("*.h6.example " + type, page.Text);
+		page = browser.Post(page, page.LinkTarget("new.domain.entry.edit.me", "Edit"));
+		page = browser.Post(page, page.LinkTarget("new.domain.entry.edit.me", "Update"),
+			fields: new() { [EditNames(page, grid, "input")[0]] = "*.partner.example", [EditNames(page, grid, "select")[0]] = type });
+		Assert.Contains("*.partner.example " + type, page.Text);
 		page = browser.Post(page, "SaveButton");
-		Assert.Equal(stored, (string)Settings().Elements(tag).Single(e => (string)e.Attribute("HostIPMask") == "*.h6.example").Attribute("Type"));
-		page = browser.Post(page, Link(page, "*.h6.example", "Delete"));
-		Assert.DoesNotContain("*.h6.example", page.Text);
+		Assert.Equal(stored, (string)Settings().Elements(tag).Single(e => (string)e.Attribute("HostIPMask") == "*.partner.example").Attribute("Type"));
+		page = browser.Post(page, page.LinkTarget("*.partner.example", "Delete"));
+		Assert.DoesNotContain("*.partner.example", page.Text);
 		browser.Post(page, "SaveButton");
-		Assert.DoesNotContain(Settings().Elements(tag), e => (string)e.Attribute("HostIPMask") == "*.h6.example");
+		Assert.DoesNotContain(Settings().Elements(tag), e => (string)e.Attribute("HostIPMask") == "*.partner.example");
 	}
 
 	[Fact]
@@ -157,9 +153,9 @@ public class ServerConfigTests
 		var page = Open(out var browser);
 		foreach (var (start, enabled) in new[] { ("Automatic", "True"), ("Manual", "False") })
 		{
-			page = browser.Post(page, Link(page, "Nightly cleanup", "Edit"));
+			page = browser.Post(page, page.LinkTarget("Nightly cleanup", "Edit"));
 			var lists = EditNames(page, "ScriptsDatagrid", "select");
-			page = browser.Post(page, Link(page, "Nightly cleanup", "Update"), fields: new() { [lists[0]] = start, [lists[1]] = enabled });
+			page = browser.Post(page, page.LinkTarget("Nightly cleanup", "Update"), fields: new() { [lists[0]] = start, [lists[1]] = enabled });
 			Assert.Contains("Nightly cleanup C:\\FTP\\Scripts\\cleanup.vbs " + start + " " + enabled, page.Text);
 			page = browser.Post(page, "SaveButton");
 			var script = XDocument.Load(site.StatePath).Root.Element("scripts").Elements().Single(s => (string)s.Attribute("Name") == "Nightly cleanup");
