@@ -23,6 +23,8 @@ public class SignInTests
 	{
 		var browser = new Browser(site.BaseUrl);
 		var page = browser.Get("login.aspx");
+		// A second __EVENTTARGET field would make a browser post both, and Login would never run.
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(page.Html, "name=\"__EVENTTARGET\""));
 		page = browser.Post(page, "LoginButton", fields: new() { ["UserNameField"] = "admin", ["PasswordField"] = "wrong" });
 		Assert.EndsWith("/login.aspx", page.Url.AbsolutePath);
 		Assert.Contains("Login failed", page.Text);
