@@ -71,12 +71,9 @@ public class AccountTests
 		var browser = site.SignedIn();
 		var page = browser.Post(browser.Get("createuser.aspx"), button: "CreateNewUserButton");
 		Assert.Contains("Please enter a profile name", page.Text);
-		var saved = File.ReadAllText(site.StatePath);
+		var undo = site.ChangeState(root => root.Element("groups").RemoveNodes());
 		try
 		{
-			var state = XDocument.Load(site.StatePath);
-			state.Root.Element("groups").RemoveNodes();
-			state.Save(site.StatePath);
 			page = browser.Post(browser.Get("createuser.aspx"), "GroupAccountRadioButton", fields: new() { ["AccountType"] = "GroupAccountRadioButton" });
 			page = browser.Post(page, button: "CreateNewUserButton", fields: new() { ["ProfileNameTextBox"] = "frank" });
 			Assert.Contains("Please select a group from the group list", page.Text);
@@ -84,7 +81,7 @@ public class AccountTests
 		}
 		finally
 		{
-			File.WriteAllText(site.StatePath, saved);
+			undo();
 		}
 		Assert.EndsWith("/users.aspx", browser.Post(browser.Get("createuser.aspx"), button: "CancelButton").Url.AbsolutePath);
 	}

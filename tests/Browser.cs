@@ -21,6 +21,13 @@ public sealed class Page
 
 	public bool Disabled(string id) => Tag(id).ContainsKey("disabled");
 
+	public bool Checked(string id) => Tag(id).ContainsKey("checked");
+
+	/// <summary>The option values of the list with this name, or only its selected ones.</summary>
+	public string[] Options(string name, bool selected = false) =>
+		Regex.Matches(Regex.Match(Html, "<select name=\"" + Regex.Escape(name) + "\".*?</select>", RegexOptions.Singleline).Value,
+			"<option (selected=\"selected\" )?value=\"([^\"]*)\"").Where(m => !selected || m.Groups[1].Success).Select(m => WebUtility.HtmlDecode(m.Groups[2].Value)).ToArray();
+
 	/// <summary>The __doPostBack target of the link with this text in the first table row holding rowText.</summary>
 	public string LinkTarget(string rowText, string linkText)
 	{

@@ -53,16 +53,12 @@ public class EditAccountTests
 		return attr.Contains('?') ? attr.Split('?')[1].Split(':')[on ? 0 : 1].Replace('_', ' ') : !IsBox(Id(field)) ? value : on ? "on" : null;
 	}
 
-	static string[] Options(Page page, string name, bool selected = false) =>
-		Regex.Matches(Regex.Match(page.Html, "<select name=\"" + Regex.Escape(name) + "\".*?</select>", RegexOptions.Singleline).Value,
-			"<option (selected=\"selected\" )?value=\"([^\"]*)\"").Where(m => !selected || m.Groups[1].Success).Select(m => WebUtility.HtmlDecode(m.Groups[2].Value)).ToArray();
-
-	static string Shown(Page page, string id) => IsBox(id) ? (page.Tag(id)?.ContainsKey("checked") == true ? "on" : null)
-		: page.Html.Contains("<select name=\"" + id + "\"") ? Options(page, id, true).Single() : page.Tag(id).GetValueOrDefault("value", "");
+	static string Shown(Page page, string id) => IsBox(id) ? (page.Tag(id) != null && page.Checked(id) ? "on" : null)
+		: page.Html.Contains("<select name=\"" + id + "\"") ? page.Options(id, true).Single() : page.Tag(id).GetValueOrDefault("value", "");
 
 	static string Changed(Page page, string id, string value)
 	{
-		var options = Options(page, id);
+		var options = page.Options(id);
 		return IsBox(id) ? (value == null ? "on" : null) : id.Contains("Calendar") ? DateTime.Parse(value).AddDays(1).ToString("yyyy-MM-dd")
 			: options.Length > 0 ? options[(Array.IndexOf(options, value) + 1) % options.Length] : int.TryParse(value, out var n) ? (n + 1).ToString() : value + "x";
 	}

@@ -27,9 +27,6 @@ public class ServerConfigTests
 		browser.Post(page, "SaveButton", fields: fields);
 	}
 
-	static string Selected(Page page, string id) =>
-		Regex.Match(page.Html, "id=\"" + id + "\"[^>]*>.*?<option selected=\"selected\" value=\"([^\"]*)\"", RegexOptions.Singleline).Groups[1].Value;
-
 	static string[] EditNames(Page page, string grid, string tag) =>
 		Regex.Matches(page.Html, "<" + tag + " [^>]*name=\"(" + grid + "\\$[^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
 
@@ -40,11 +37,11 @@ public class ServerConfigTests
 		Assert.Equal("Pelbe FTP", page.Tag("ServerNameTextbox")["value"]);
 		Assert.Equal("50100", page.Tag("DataPortRangeMaxTextbox")["value"]);
 		Assert.Equal("203.0.113.25", page.Tag("PassiveHostIPTextbox")["value"]);
-		Assert.True(page.Tag("CaseSensitivePasswordsCheckbox").ContainsKey("checked"));
-		Assert.False(page.Tag("ShowFileOwnershipCheckbox").ContainsKey("checked"));
-		Assert.Equal("1", Selected(page, "PasswordFormatDropdownlist"));
-		Assert.Equal("1", Selected(page, "SSLSecurityDropdownlist"));
-		Assert.Equal("2", Selected(page, "SSLVerificationDropdownlist"));
+		Assert.True(page.Checked("CaseSensitivePasswordsCheckbox"));
+		Assert.False(page.Checked("ShowFileOwnershipCheckbox"));
+		Assert.Equal("1", page.Options("PasswordFormatDropdownlist", true).Single());
+		Assert.Equal("1", page.Options("SSLSecurityDropdownlist", true).Single());
+		Assert.Equal("2", page.Options("SSLVerificationDropdownlist", true).Single());
 		Assert.Contains("*.badhost.net Deny", page.Text);
 		// Each exclusion type shows its own text.
 		foreach (var row in new[] { "192.168.1.* Bandwidth Caps", "10.0.0.* FXP Client", "203.0.113.7 FXP Server", "127.0.0.1 Retry Ban", "192.168.1.20 Hammer Ban" })
@@ -59,9 +56,9 @@ public class ServerConfigTests
 		Save(new() { ["StatusUpdateResolutionTextbox"] = "1500", ["ShowFileOwnershipCheckbox"] = "on", ["CaseSensitivePasswordsCheckbox"] = null, ["DataConnectionTypeDropDownlist"] = "2" });
 		var page = Open(out _);
 		Assert.Equal("1500", page.Tag("StatusUpdateResolutionTextbox")["value"]);
-		Assert.True(page.Tag("ShowFileOwnershipCheckbox").ContainsKey("checked"));
-		Assert.False(page.Tag("CaseSensitivePasswordsCheckbox").ContainsKey("checked"));
-		Assert.Equal("2", Selected(page, "DataConnectionTypeDropDownlist"));
+		Assert.True(page.Checked("ShowFileOwnershipCheckbox"));
+		Assert.False(page.Checked("CaseSensitivePasswordsCheckbox"));
+		Assert.Equal("2", page.Options("DataConnectionTypeDropDownlist", true).Single());
 		var stored = Settings();
 		Assert.Equal("1500", (string)stored.Attribute("StatusUpdateResolution"));
 		Assert.Equal("false", (string)stored.Attribute("UseCaseSensitivePasswords"));
@@ -81,7 +78,7 @@ public class ServerConfigTests
 			"HostIPExclusions:ExclusionsDatagrid AddNewExclusionButton", "ScriptingSubsystem:ScriptsDatagrid" })
 		{
 			var box = rule.Split(':')[0] + "Checkbox";
-			bool tick = !page.Tag(box).ContainsKey("checked");
+			bool tick = !page.Checked(box);
 			page = browser.Post(page, box, fields: new() { [box] = tick ? "on" : null });
 			// The default interface is the one setting whose tick disables its field.
 			bool disabled = box == "UseDefaultInterfaceCheckbox" ? tick : !tick;
@@ -106,12 +103,12 @@ public class ServerConfigTests
 	public void InterfacesListTicksTheEnabledOnesAndSaveKeepsChanges()
 	{
 		var page = Open(out _);
-		Assert.True(page.Tag("InterfacesCheckboxList_1").ContainsKey("checked"));
-		Assert.False(page.Tag("InterfacesCheckboxList_2").ContainsKey("checked"));
+		Assert.True(page.Checked("InterfacesCheckboxList_1"));
+		Assert.False(page.Checked("InterfacesCheckboxList_2"));
 		Save(new() { ["InterfacesCheckboxList$1"] = null, ["InterfacesCheckboxList$2"] = "on" });
 		page = Open(out _);
-		Assert.False(page.Tag("InterfacesCheckboxList_1").ContainsKey("checked"));
-		Assert.True(page.Tag("InterfacesCheckboxList_2").ContainsKey("checked"));
+		Assert.False(page.Checked("InterfacesCheckboxList_1"));
+		Assert.True(page.Checked("InterfacesCheckboxList_2"));
 		Assert.Equal("true", (string)Settings().Elements("interface").Single(i => (string)i.Attribute("IP") == "10.0.0.4").Attribute("Enabled"));
 		Save(new() { ["InterfacesCheckboxList$1"] = "on", ["InterfacesCheckboxList$2"] = null });
 	}
@@ -121,7 +118,7 @@ public class ServerConfigTests
 	{
 		var page = Open(out var browser);
 		page = browser.Post(page, "UseUploadCapCheckbox", fields: new() { ["UseUploadCapCheckbox"] = "on", ["InterfacesCheckboxList$0"] = null });
-		Assert.True(page.Tag("InterfacesCheckboxList_0").ContainsKey("checked"));
+		Assert.True(page.Checked("InterfacesCheckboxList_0"));
 	}
 
 	[Theory]
@@ -170,11 +167,11 @@ public class ServerConfigTests
 		var page = Open(out _);
 		Assert.Contains("<option value=\"C18E6B05F3A94D27B0E5C81F6A3D92B47E0C5A16\">files.pelbe.example</option>", page.Html);
 		Assert.Contains("<option value=\"0B6E93F2A5C18D47E2B9F06C3A1D58E47B2C90F1\">Pelbe Internal CA</option>", page.Html);
-		Assert.Equal("3F9A2C71D04B8E65A1C3F0927B6D4E18C5A09F33", Selected(page, "ServerCertDropDownList"));
-		Assert.Equal("A7D41E0B93C2F8756D1A04E9B3C86F20E7D5194C", Selected(page, "IssuerCertDropdownlist"));
+		Assert.Equal("3F9A2C71D04B8E65A1C3F0927B6D4E18C5A09F33", page.Options("ServerCertDropDownList", true).Single());
+		Assert.Equal("A7D41E0B93C2F8756D1A04E9B3C86F20E7D5194C", page.Options("IssuerCertDropdownlist", true).Single());
 		Save(new() { ["ServerCertDropDownList"] = "C18E6B05F3A94D27B0E5C81F6A3D92B47E0C5A16", ["IssuerCertDropdownlist"] = "0B6E93F2A5C18D47E2B9F06C3A1D58E47B2C90F1" });
 		page = Open(out _);
-		Assert.Equal("C18E6B05F3A94D27B0E5C81F6A3D92B47E0C5A16", Selected(page, "ServerCertDropDownList"));
+		Assert.Equal("C18E6B05F3A94D27B0E5C81F6A3D92B47E0C5A16", page.Options("ServerCertDropDownList", true).Single());
 		Assert.Equal("0B6E93F2A5C18D47E2B9F06C3A1D58E47B2C90F1", (string)Settings().Attribute("IssuerCertificateHashID"));
 		Save(new() { ["ServerCertDropDownList"] = "3F9A2C71D04B8E65A1C3F0927B6D4E18C5A09F33", ["IssuerCertDropdownlist"] = "A7D41E0B93C2F8756D1A04E9B3C86F20E7D5194C" });
 	}

@@ -11,16 +11,6 @@ public class ServerPagesTests
 
 	public ServerPagesTests(SiteFixture site) => this.site = site;
 
-	/// <summary>Changes the state file as the FTP server would, and gives back a way to undo it.</summary>
-	Action Change(Action<XElement> change)
-	{
-		var saved = File.ReadAllText(site.StatePath);
-		var state = XDocument.Load(site.StatePath);
-		change(state.Root);
-		state.Save(site.StatePath);
-		return () => File.WriteAllText(site.StatePath, saved);
-	}
-
 	[Fact]
 	public void StatusShowsTheServersState()
 	{
@@ -38,9 +28,12 @@ public class ServerPagesTests
 	{
 		var browser = site.SignedIn();
 		var page = browser.Get("ServerStatusLabel.aspx");
-		var undo = Change(root => root.Element("server").SetAttributeValue("KBDownloaded", 1024));
-		undo += Change(root => root.Element("server").SetAttributeValue("KBUploaded", 1048577));
-		undo += Change(root => root.Element("server").SetAttributeValue("UploadBandwidth", 1025));
+		var undo = site.ChangeState(root =>
+		{
+			root.Element("server").SetAttributeValue("KBDownloaded", 1024);
+			root.Element("server").SetAttributeValue("KBUploaded", 1048577);
+			root.Element("server").SetAttributeValue("UploadBandwidth", 1025);
+		});
 		try
 		{
 			var text = browser.Post(page, button: "RefreshButton").Text;
@@ -110,7 +103,7 @@ public class ServerPagesTests
 		var browser = site.SignedIn();
 		var page = browser.Get("serverbans.aspx");
 		Assert.Contains(">198.51.100.23<", page.Html);
-		var undo = Change(root => root.Element("bans").Add(new XElement("ban", new XAttribute("IP", "192.0.2.200"))));
+		var undo = site.ChangeState(root => root.Element("bans").Add(new XElement("ban", new XAttribute("IP", "192.0.2.200"))));
 		try
 		{
 			page = browser.Post(page, button: "RefreshButton");
@@ -132,7 +125,7 @@ public class ServerPagesTests
 		var browser = site.SignedIn();
 		var page = browser.Get("serverlogs.aspx");
 		Assert.Contains("2026-12-11 14:22:09 198.51.100.23 banned: hammering (6 connections in 3 s)", page.Text);
-		var undo = Change(root => root.Element("logs").Add(new XElement("log", "2026-12-13 12:00:00 Server settings reloaded")));
+		var undo = site.ChangeState(root => root.Element("logs").Add(new XElement("log", "2026-12-13 12:00:00 Server settings reloaded")));
 		try
 		{
 			page = browser.Post(page, button: "Button1");

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Xml.Linq;
 using Xunit;
 
 namespace PelbeLix.Tests;
@@ -56,6 +57,16 @@ public sealed class SiteFixture : IDisposable
 		page = browser.Post(page, "LoginButton", fields: new() { ["UserNameField"] = "admin", ["PasswordField"] = "ftpadmin" });
 		Assert.EndsWith("/default.aspx", page.Url.AbsolutePath);
 		return browser;
+	}
+
+	/// <summary>Changes the state file as the FTP server would; the action returned puts it back as it was.</summary>
+	public Action ChangeState(Action<XElement> change)
+	{
+		var saved = File.ReadAllText(StatePath);
+		var state = XDocument.Load(StatePath);
+		change(state.Root);
+		state.Save(StatePath);
+		return () => File.WriteAllText(StatePath, saved);
 	}
 
 	public void Dispose()

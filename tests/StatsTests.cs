@@ -115,22 +115,18 @@ public class StatsTests
 	// Runs body with USERLOGS holding these rows and IsSQLProvider set, then puts both back as found.
 	void With((string, double, double)[] rows, bool sql, Action body)
 	{
-		var doc = XDocument.Load(site.StatePath);
-		var logs = new XElement(doc.Root.Element("userlogs"));
-		var provider = (string)doc.Root.Element("server").Attribute("IsSQLProvider");
-		doc.Root.Element("userlogs").ReplaceNodes(rows.Select(r => new XElement("USERLOGS", new XAttribute("LOGIN", r.Item1), new XAttribute("KB_DOWNLOADED", r.Item2), new XAttribute("KB_UPLOADED", r.Item3))));
-		doc.Root.Element("server").SetAttributeValue("IsSQLProvider", sql);
-		doc.Save(site.StatePath);
+		var undo = site.ChangeState(root =>
+		{
+			root.Element("userlogs").ReplaceNodes(rows.Select(r => new XElement("USERLOGS", new XAttribute("LOGIN", r.Item1), new XAttribute("KB_DOWNLOADED", r.Item2), new XAttribute("KB_UPLOADED", r.Item3))));
+			root.Element("server").SetAttributeValue("IsSQLProvider", sql);
+		});
 		try
 		{
 			body();
 		}
 		finally
 		{
-			doc = XDocument.Load(site.StatePath);
-			doc.Root.Element("userlogs").ReplaceWith(logs);
-			doc.Root.Element("server").SetAttributeValue("IsSQLProvider", provider);
-			doc.Save(site.StatePath);
+			undo();
 		}
 	}
 }
