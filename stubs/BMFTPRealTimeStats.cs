@@ -408,8 +408,15 @@ namespace BMFTPRealTimeStats
 
 		public bool Create(string server, string name, string password, int passwordFormat, string homeFolder)
 		{
+			return Add(name, password, passwordFormat, homeFolder, null);
+		}
+
+		// A new enabled account, in the group when one is named.
+		internal bool Add(string name, string password, int passwordFormat, string homeFolder, string group)
+		{
 			return AddNew("user", name, homeFolder, new XAttribute("Username", name), new XAttribute("Password", password),
-				new XAttribute("PasswordFormat", passwordFormat), new XAttribute("EnableAccount", true));
+				new XAttribute("PasswordFormat", passwordFormat), new XAttribute("EnableAccount", true),
+				group == null ? null : new XAttribute("GroupName", group));
 		}
 
 		public string Profilename { get { return S(); } set { Set(value); } }
@@ -455,8 +462,7 @@ namespace BMFTPRealTimeStats
 		// A new account in this group, sharing the group's root folder.
 		public bool AddAccount(string server, string name, string password, int passwordFormat)
 		{
-			return new CUserClass().AddNew("user", name, RootPath, new XAttribute("Username", name), new XAttribute("Password", password),
-				new XAttribute("PasswordFormat", passwordFormat), new XAttribute("EnableAccount", true), new XAttribute("GroupName", Name));
+			return new CUserClass().Add(name, password, passwordFormat, RootPath, Name);
 		}
 
 		public string Name { get { return S(); } set { Set(value); } }

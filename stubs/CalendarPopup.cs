@@ -12,7 +12,6 @@ namespace eWorld.UI
 
 	public class CalendarPopup : WebControl, IPostBackDataHandler
 	{
-		private static readonly object CommandKey = new object();
 		private string postBackScript;
 
 		public DateTime SelectedDate
@@ -30,17 +29,7 @@ namespace eWorld.UI
 
 		public event DateChangedEventHandler DateChanged;
 
-		public event CommandEventHandler Command
-		{
-			add
-			{
-				Events.AddHandler(CommandKey, value);
-			}
-			remove
-			{
-				Events.RemoveHandler(CommandKey, value);
-			}
-		}
+		public event CommandEventHandler Command;
 
 		protected override void OnPreRender(EventArgs e)
 		{
