@@ -26,9 +26,9 @@ namespace PelbeLix
 			if (FormsAuthentication.Authenticate(UserNameField.Text,PasswordField.Text))
 			{
 				// True makes the sign-in cookie persistent. Other pages also require the session
-				// flag, so the cookie alone is not enough.
-				FormsAuthentication.RedirectFromLoginPage(UserNameField.Text, true);
+				// flag, so the cookie alone is not enough; it is set before the redirect.
 				Session["Authenticated"]= true;
+				FormsAuthentication.RedirectFromLoginPage(UserNameField.Text, true);
 			}
 			else
 			{

@@ -181,11 +181,10 @@ namespace PelbeLix
 			StatusDataGrid.DataBind();
 
 			// ServiceController.Status throws if no service with this name is installed.
-			System.ServiceProcess.ServiceController iService = new System.ServiceProcess.ServiceController("BMFTP-RELEASE");
-
 			// Online needs the server to be offline and its Windows service to be running. The
 			// other three buttons need the server to be online.
-			OnlineBtn.Enabled = (iserver.IsOnline == false && iService.Status.Equals(System.ServiceProcess.ServiceControllerStatus.Running) == true);
+			using (System.ServiceProcess.ServiceController iService = new System.ServiceProcess.ServiceController("BMFTP-RELEASE"))
+				OnlineBtn.Enabled = (iserver.IsOnline == false && iService.Status.Equals(System.ServiceProcess.ServiceControllerStatus.Running) == true);
 			OfflineBtn.Enabled = (iserver.IsOnline == bTrue);
 			SiteOpenBtn.Enabled = (iserver.IsOnline == bTrue);
 			SiteCloseBtn.Enabled = (iserver.IsOnline == bTrue);

@@ -13,12 +13,22 @@ namespace PelbeLix
 
 		public static string UserObjectHashSessionName = "UserObjectHash";
 
+		// True when every box holds a whole number that Convert.ToInt32 takes.
+		public static bool HoldNumbers(params System.Web.UI.WebControls.TextBox[] boxes)
+		{
+			int number;
+			foreach (System.Web.UI.WebControls.TextBox box in boxes)
+				if (!Int32.TryParse(box.Text, out number))
+					return false;
+			return true;
+		}
+
 		public static string RandomString(int iLength, int iType)
 		{
 			string re = "";
 			string single = "";
 			byte newByte;
-			Random rnd = new Random();
+			Random rnd = new Random(Guid.NewGuid().GetHashCode());
 
 			for(int i=0; i<iLength; i++)
 			{
@@ -59,7 +69,7 @@ namespace PelbeLix
 					}
 					case 3:
 					{
-						single = Convert.ToString(rnd.Next(9));
+						single = Convert.ToString(rnd.Next(10));
 						re += single;
 						break;
 					}

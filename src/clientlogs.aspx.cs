@@ -41,7 +41,7 @@ namespace PelbeLix
 						if(str.Length > 0)
 						{
 							DataRow objRow = obj.Tables[0].NewRow();
-							objRow["Download History"] = str;
+							objRow["Download History"] = Server.HtmlEncode(str);
 							obj.Tables[0].Rows.Add(objRow);
 						}
 					}
@@ -58,7 +58,7 @@ namespace PelbeLix
 						if(str.Length > 0)
 						{
 							DataRow objRow = obj.Tables[0].NewRow();
-							objRow["Upload History"] = str;
+							objRow["Upload History"] = Server.HtmlEncode(str);
 							obj.Tables[0].Rows.Add(objRow);
 						}
 					}					
@@ -77,7 +77,7 @@ namespace PelbeLix
 						if(str.Length > 0)
 						{
 							DataRow objRow = obj.Tables[0].NewRow();
-							objRow["Client Logs"] = str.Replace(" ", "&nbsp;");
+							objRow["Client Logs"] = Server.HtmlEncode(str).Replace(" ", "&nbsp;");
 							obj.Tables[0].Rows.Add(objRow);
 						}
 					}					

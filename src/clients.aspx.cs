@@ -49,13 +49,13 @@ namespace PelbeLix
 					{
 						DataRow dr = ds.Tables[0].NewRow();
 						dr["Client ID"] = id;
-						dr["Profile"] = clnt.Profilename;
+						dr["Profile"] = Server.HtmlEncode(clnt.Profilename);
 						dr["IP Address"] = clnt.RemoteIP;
 						dr["Login Date"] = clnt.LoginDate;
 						dr["KiloBytes Uploaded/Downloaded"] = clnt.KBUploaded + " / " + clnt.KBDownloaded + "";
 						dr["Files Uploaded/Downloaded"] = clnt.FilesUploaded + " / " + clnt.FilesDownloaded + "";
-						dr["Activity"] = clnt.Activity;
-						dr["Current Folder"] = clnt.CurrentFolder;
+						dr["Activity"] = Server.HtmlEncode(clnt.Activity);
+						dr["Current Folder"] = Server.HtmlEncode(clnt.CurrentFolder);
 						ds.Tables[0].Rows.Add(dr);
 					}
 				}

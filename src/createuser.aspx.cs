@@ -153,6 +153,14 @@ namespace PelbeLix
 						dbobj.ClearUserDBCache( );
 						Response.Redirect("./users.aspx");
 					}
+					else
+					{
+						StatusLabel.Text = "User account creation failed. No error information available";
+					}
+				}
+				else
+				{
+					StatusLabel.Text = "User account creation failed. No error information available";
 				}
 			}
 			else

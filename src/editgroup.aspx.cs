@@ -291,7 +291,7 @@ namespace PelbeLix
 
 					GroupEditTabStrip.Visible					= 
 					GroupEditMultiPage.Visible					= true;
-					EditGroupSubTitleLabel.Text  = "Editing group: [<font color=\"blue\">" + group.Name + "</font>]";
+					EditGroupSubTitleLabel.Text  = "Editing group: [<font color=\"blue\">" + Server.HtmlEncode(group.Name) + "</font>]";
 					// "Default" is added first, with text and value both "Default". When the
 					// group's custom address is not among the listed interfaces, Default is
 					// selected, and Save then stores "Default" as CustomListenAddress.
@@ -456,7 +456,7 @@ namespace PelbeLix
 					}
 
 					// Show Virtual Folders...
-					object[] VirtualFolders = (object[])group.GetVirtualFolders(rootFolder.FolderID);
+					object[] VirtualFolders = rootFolder == null ? new object[0] : (object[])group.GetVirtualFolders(rootFolder.FolderID);
 					if (VirtualFolders.Length > 0)
 					{
 						foreach(int folderID in VirtualFolders)
@@ -868,9 +868,8 @@ namespace PelbeLix
 							{								
 								// The old entry is found by its path in node.Text and deleted
 								// before the new path is added. If the add fails, the old entry is
-								// already gone, so the node is removed to keep the tree matching.
-								// If the delete fails, nothing changes. An empty path box changes
-								// nothing.
+								// added back and the node keeps it. If the delete fails, nothing
+								// changes. An empty path box changes nothing.
 								if (this.FolderPathTextbox.Text.Length > 0)
 									if (RootFolderObject.DeleteMergeFolder(node.Text))
 									{
@@ -880,7 +879,7 @@ namespace PelbeLix
 											node.NodeData = group.Name + ":mergeroot:" + RootFolderObject.FolderID.ToString() + ":" + FolderPathTextbox.Text;
 										}
 										else
-											node.Remove();
+											RootFolderObject.AddMergeFolder(node.Text);
 									}
 							}
 						}
@@ -901,7 +900,7 @@ namespace PelbeLix
 											node.NodeData = group.Name + ":mergevirtual:" + VirtualFolderObject.FolderID.ToString() + ":" + FolderPathTextbox.Text;
 										}
 										else
-											node.Remove();
+											VirtualFolderObject.AddMergeFolder(node.Text);
 									}
 							}
 						}
@@ -1098,7 +1097,8 @@ namespace PelbeLix
 								string defaultFolder				= ConfigurationSettings.AppSettings["defaultFolder"];
 								// The node text is the path, which later updates and deletes use
 								// to find this merge entry.
-								rFolder.AddMergeFolder(defaultFolder);
+								if (!rFolder.AddMergeFolder(defaultFolder))
+									return;
 								TreeNode mNode						= new TreeNode();
 								mNode.Text							= defaultFolder;
 								mNode.NodeData						= group.Name + ":mergeroot:" + rFolder.FolderID.ToString() + ":" + defaultFolder;
@@ -1113,7 +1113,8 @@ namespace PelbeLix
 							if (vFolder != null)
 							{
 								string defaultFolder				= ConfigurationSettings.AppSettings["defaultFolder"];
-								vFolder.AddMergeFolder(defaultFolder);
+								if (!vFolder.AddMergeFolder(defaultFolder))
+									return;
 								TreeNode mNode						= new TreeNode();
 								mNode.Text							= defaultFolder;
 								mNode.NodeData						= group.Name + ":mergevirtual:" + vFolder.FolderID.ToString() + ":" + defaultFolder;
@@ -1142,11 +1143,16 @@ namespace PelbeLix
 					CGroupClass group									= (CGroupClass)Session[objectName];
 					if (group != null)
 					{
+						// Nothing is copied unless every number field holds a whole number.
+						if (!Utility.HoldNumbers(MaxUsersTextbox, IdleTimeoutTextbox, MaxLoginsPerIPTextbox, PortTextbox, UploadCapTextbox,
+							DownloadCapTextbox, RetryLimitTextbox, RetryIntervalTextbox, TempBanIntervalTextbox, UploadRatioTextbox,
+							DownloadRatioTextbox, RatioCreditsTextbox, MaxQuotaTextbox))
+						{
+							EditGroupSubTitleLabel.Text						= "Not saved: the number fields need whole numbers";
+							return;
+						}
 						group.Name											= this.GroupNameTextbox.Text;
 						group.SharedFolderName								= this.VirtualFolderNameTextbox.Text;
-						// Convert.ToInt32 throws FormatException on empty or non-numeric text. The
-						// exception stops the method before group.Save, but fields already
-						// assigned stay changed on the session object.
 						group.MaximumLogins									= Convert.ToInt32(this.MaxUsersTextbox.Text);
 						group.IdleTimeout									= Convert.ToInt32(this.IdleTimeoutTextbox.Text);
 						group.DisabledMessage								= this.DisableMsgTextbox.Text;

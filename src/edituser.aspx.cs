@@ -453,9 +453,9 @@ namespace PelbeLix
 						ListenAddressDropDownlist.SelectedValue = User.CustomListenAddress;
 
 					if (User.InGroup)
-						EditUserSubTitleLabel.Text = "Editing account: [<font color=\"blue\">" + User.Profilename + "</font>] in group: [<font color=\"blue\">" + User.GroupName + "</font>]";
+						EditUserSubTitleLabel.Text = "Editing account: [<font color=\"blue\">" + HttpUtility.HtmlEncode(User.Profilename) + "</font>] in group: [<font color=\"blue\">" + HttpUtility.HtmlEncode(User.GroupName) + "</font>]";
 					else
-						EditUserSubTitleLabel.Text = "Editing account: [<font color=\"blue\">" + User.Profilename + "</font>]";
+						EditUserSubTitleLabel.Text = "Editing account: [<font color=\"blue\">" + HttpUtility.HtmlEncode(User.Profilename) + "</font>]";
 
 					ProfileNameTextbox.Text = User.Profilename;
 					LoginNameTextbox.Text = User.Username;
@@ -622,7 +622,7 @@ namespace PelbeLix
 						
 						parent.Nodes.Add(rootnode);
 					}
-					object[] vfids = (object[])User.GetVirtualFolders(RootFolder.FolderID);
+					object[] vfids = RootFolder == null ? new object[0] : (object[])User.GetVirtualFolders(RootFolder.FolderID);
 
 					if (vfids.Length > 0)
 					{
@@ -1059,7 +1059,7 @@ namespace PelbeLix
 										}
 										else
 										{
-											node.Remove();
+											RootFolder.AddMergeFolder(node.Text);
 										}
 									}
 								}
@@ -1081,7 +1081,7 @@ namespace PelbeLix
 										}
 										else
 										{
-											node.Remove();
+											VirtualFolder.AddMergeFolder(node.Text);
 										}
 									}
 								}
@@ -1285,7 +1285,8 @@ namespace PelbeLix
 									string defaultFolder =
 										System.Configuration.ConfigurationSettings.AppSettings["defaultFolder"];
 
-									RootFolder.AddMergeFolder(defaultFolder);
+									if (!RootFolder.AddMergeFolder(defaultFolder))
+										return;
 
 									Microsoft.Web.UI.WebControls.TreeNode newmergenode = new Microsoft.Web.UI.WebControls.TreeNode();
 									newmergenode.Text = defaultFolder;
@@ -1305,7 +1306,8 @@ namespace PelbeLix
 									string defaultFolder =
 										System.Configuration.ConfigurationSettings.AppSettings["defaultFolder"];
 
-									VirtualFolder.AddMergeFolder(defaultFolder);
+									if (!VirtualFolder.AddMergeFolder(defaultFolder))
+										return;
 
 									Microsoft.Web.UI.WebControls.TreeNode newmergenode = new Microsoft.Web.UI.WebControls.TreeNode();
 									newmergenode.Text = defaultFolder;
@@ -1334,6 +1336,14 @@ namespace PelbeLix
 					BMFTPRealTimeStats.CUserClass User = (BMFTPRealTimeStats.CUserClass)Session[curUser];
 					if (User != null)
 					{
+						// Nothing is copied unless every number field holds a whole number.
+						if (!Utility.HoldNumbers(MaxUsersTextbox, IdleTimeoutTextbox, MaxLoginsPerIPTextbox, PortTextbox, UploadCapTextbox,
+							DownloadCapTextbox, RetryLimitTextbox, RetryIntervalTextbox, TempBanIntervalTextbox, UploadRatioTextbox,
+							DownloadRatioTextbox, RatioCreditsTextbox, MaxQuotaTextbox))
+						{
+							EditUserSubTitleLabel.Text = "Not saved: the number fields need whole numbers";
+							return;
+						}
 						User.Profilename = ProfileNameTextbox.Text;
 						User.Username = LoginNameTextbox.Text;
 						if (PasswordTextbox.Text.Length > 0)
@@ -1393,7 +1403,11 @@ namespace PelbeLix
 		
 						if (string.Compare(AuthDropDownList.SelectedValue, 
 							"OS Authentication", true) == 0)
+						{
 							User.OSAuthentication = true;
+							User.EnableImpersonation = ImpersonateCheckbox.Checked;
+							User.AuthenticationServer = AuthServerTextbox.Text;
+						}
 						else 
 							User.OSAuthentication = false;
 

@@ -131,7 +131,7 @@ namespace PelbeLix
 			{
 				// Reads the name from DataKeys, which survive postback in view state because the
 				// grid is not rebound first.
-				Response.Redirect("~/editgroup.aspx?GroupName="+GroupsDataGrid.DataKeys[e.Item.ItemIndex].ToString());
+				Response.Redirect("~/editgroup.aspx?GroupName="+Server.UrlEncode(GroupsDataGrid.DataKeys[e.Item.ItemIndex].ToString()));
 			}
 			else if (e.CommandName.Equals("Delete Group"))
 			{

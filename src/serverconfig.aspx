@@ -8,7 +8,7 @@
 <form runat="server">
 	<skm:Menu id="NavMenu" runat="server" />
 	<h2><asp:Label id="Label1" runat="server" Text="Server Configuration" /></h2>
-	<asp:Label id="ServerConfigSubTitleLabel" runat="server" Text="Settings of the FTP server (profile UNIVERSAL)" />
+	<asp:Label id="ServerConfigSubTitleLabel" runat="server" EnableViewState="false" Text="Settings of the FTP server (profile UNIVERSAL)" />
 	<ie:TabStrip id="ServerEditTabStrip" runat="server" TargetID="ServerEditMultiPage">
 		<ie:Tab Text="General" />
 		<ie:Tab Text="Connections/Bans" />

@@ -746,14 +746,20 @@ namespace PelbeLix
 			{
 				CServerSettingsClass ServerSettings = (CServerSettingsClass)Session["server_config_object"];
 
+				// Nothing is copied unless every number field holds a whole number.
+				if (!Utility.HoldNumbers(DefaultListenPortTextbox, ServerLoginLimitTextbox, BanRetryLimitTextbox, BanRetryIntervalTextbox,
+					ServerBanIntervalTextbox, BanLoginFailuresCountTextbox, ScriptExecutionTimeoutTextbox, DataConnectionEstablishmentTimeoutTextbox,
+					DataTransferInactivityTimeoutTextbox, StatusUpdateResolutionTextbox, TransferUpdateResolutionTextbox, UploadCapTextbox,
+					DownloadCapTextbox, DataPortRangeMinTextbox, DataPortRangeMaxTextbox))
+				{
+					ServerConfigSubTitleLabel.Text = "Not saved: the number fields need whole numbers";
+					return;
+				}
+
 				// update general page
 
 				ServerSettings.ServerName			= ServerNameTextbox.Text;
 				ServerSettings.DefaultFolder		= DefaultFolderTextbox.Text;
-				// Convert.ToInt32 throws FormatException on empty or non-numeric text and
-				// OverflowException outside the Int32 range. The throw comes before Save, so
-				// nothing is stored, but the fields already assigned above stay changed in the
-				// session object.
 				ServerSettings.DefaultPort			= Convert.ToInt32(DefaultListenPortTextbox.Text);
 				ServerSettings.MaximumLogins		= Convert.ToInt32(ServerLoginLimitTextbox.Text);
 				ServerSettings.MaximumLoginAttempts	= Convert.ToInt32(BanRetryLimitTextbox.Text);

@@ -185,8 +185,10 @@ namespace PelbeLix
             accessAdapter.Fill(mydataset);
             DataTable botTable = mydataset.Tables[0];
 
-            // When the query returns no rows, the chart collection is not cleared or rebuilt, and
-            // the caller still redraws whatever it holds.
+            // The chart is emptied and titled first, so a query without rows shows an empty chart
+            // rather than the one drawn before.
+            ServerChartControl.Charts.Clear();
+            ServerChartControl.ChartTitle.Text = "Daily Data Transfer Graph";
             if(botTable.Rows.Count>0)
             {
                 // db_max is the largest value across both series, so downloads and uploads share
@@ -211,7 +213,6 @@ namespace PelbeLix
                 // TRIMMING UNITS
                 TrimSize(ref db_max,ref units);
 
-                ServerChartControl.Charts.Clear();
                 MyColumnChart bar1 = new MyColumnChart();
                 MyColumnChart bar2 = new MyColumnChart();
                
@@ -268,7 +269,6 @@ namespace PelbeLix
 
 
                 ServerChartControl.XTitle.Text = "Hours";
-                ServerChartControl.ChartTitle.Text = "Daily Data Transfer Graph";
                 ServerChartControl.ShowTitlesOnBackground = true;
                 ServerChartControl.YValuesFormat = "{0:N} " + units;
 
@@ -331,6 +331,8 @@ namespace PelbeLix
             accessAdapter.Fill(mydataset);
             DataTable botTable = mydataset.Tables[0];
 
+            ServerChartControl.Charts.Clear();
+            ServerChartControl.ChartTitle.Text = "Monthly Data Transfer Graph";
             if(botTable.Rows.Count>0)
             {
                 double db_max = 0;
@@ -350,7 +352,6 @@ namespace PelbeLix
                 
                 // TRIMMING UNITS
                 TrimSize(ref db_max,ref units);
-                ServerChartControl.Charts.Clear();
                 MyColumnChart bar1 = new MyColumnChart();
                 MyColumnChart bar2 = new MyColumnChart();
                 // X labels run from 1 to the month's day count, one bar per day including days
@@ -402,7 +403,6 @@ namespace PelbeLix
                 bar2.Legend = units + " Uploaded";
 
                 ServerChartControl.XTitle.Text = "Days";
-                ServerChartControl.ChartTitle.Text = "Monthly Data Transfer Graph";
                 ServerChartControl.ShowTitlesOnBackground = true;
                 ServerChartControl.YValuesFormat = "{0:N} " + units;
 
@@ -463,6 +463,8 @@ namespace PelbeLix
             accessAdapter.Fill(mydataset);
             DataTable botTable = mydataset.Tables[0];
 
+            ServerChartControl.Charts.Clear();
+            ServerChartControl.ChartTitle.Text = "Yearly Data Transfer Graph";
             if(botTable.Rows.Count>0)
             {
                 double db_max = 0;
@@ -483,7 +485,6 @@ namespace PelbeLix
            
                 // TRIMMING UNITS
                 TrimSize(ref db_max,ref units);
-                ServerChartControl.Charts.Clear();
                 MyColumnChart bar1 = new MyColumnChart();
                 MyColumnChart bar2 = new MyColumnChart();
                 for(i=0;i<12;i++)
@@ -531,7 +532,6 @@ namespace PelbeLix
                 bar2.Legend = units + " Uploaded";
 
                 ServerChartControl.XTitle.Text = "Months";
-                ServerChartControl.ChartTitle.Text = "Yearly Data Transfer Graph";
                 ServerChartControl.ShowTitlesOnBackground = true;
                 ServerChartControl.YValuesFormat = "{0:N} " + units;
 
@@ -593,6 +593,8 @@ namespace PelbeLix
             accessAdapter.Fill(mydataset);
             DataTable botTable = mydataset.Tables[0];
 
+            ServerChartControl.Charts.Clear();
+            ServerChartControl.ChartTitle.Text = "Daily Connection Graph";
             if(botTable.Rows.Count>0)
             {
                 int i;
@@ -603,7 +605,6 @@ namespace PelbeLix
                     double db = Convert.ToDouble(botTable.Rows[i]["logincount"]);
                     logins[Convert.ToInt32(botTable.Rows[i]["hour"])] = (float)db;
                 }
-                ServerChartControl.Charts.Clear();
                 MyColumnChart bar1 = new MyColumnChart();
                 for(i=0;i<24;i++)
                 {
@@ -621,7 +622,6 @@ namespace PelbeLix
                 bar1.Legend = "Logins";
 
                 ServerChartControl.XTitle.Text = "Hours";
-                ServerChartControl.ChartTitle.Text = "Daily Connection Graph";
                 ServerChartControl.ShowTitlesOnBackground = true;
                 ServerChartControl.YValuesFormat = "{0:N} " + units;
 
@@ -679,6 +679,8 @@ namespace PelbeLix
             accessAdapter.Fill(mydataset);
             DataTable botTable = mydataset.Tables[0];
 
+            ServerChartControl.Charts.Clear();
+            ServerChartControl.ChartTitle.Text = "Monthly Connection Graph";
             if(botTable.Rows.Count>0)
             {
                 int i;
@@ -687,7 +689,6 @@ namespace PelbeLix
                     double db = Convert.ToDouble(botTable.Rows[i]["logincount"]);
                     logins[Convert.ToInt32(botTable.Rows[i]["day"])-1] = (float)db;
                 }
-                ServerChartControl.Charts.Clear();
                 MyColumnChart bar1 = new MyColumnChart();
                 for(i=0;i<Convert.ToInt32(month_ht[StatsCalendarPopup.SelectedDate.Month]);i++)
                 {
@@ -706,7 +707,6 @@ namespace PelbeLix
                 bar1.Legend = "Logins";
 
                 ServerChartControl.XTitle.Text = "Days";
-                ServerChartControl.ChartTitle.Text = "Monthly Connection Graph";
                 ServerChartControl.ShowTitlesOnBackground = true;
                 ServerChartControl.YValuesFormat = "{0:N} " + units;
 
@@ -761,6 +761,8 @@ namespace PelbeLix
             accessAdapter.Fill(mydataset);
             DataTable botTable = mydataset.Tables[0];
 
+            ServerChartControl.Charts.Clear();
+            ServerChartControl.ChartTitle.Text = "Yearly Connection Graph";
             if(botTable.Rows.Count>0)
             {
                 int i;
@@ -770,7 +772,6 @@ namespace PelbeLix
 
                     logins[Convert.ToInt32(botTable.Rows[i]["month"])-1] = (float)db;
                 }
-                ServerChartControl.Charts.Clear();
                 MyColumnChart bar1 = new MyColumnChart();
                 for(i=0;i<12;i++)
                 {
@@ -788,7 +789,6 @@ namespace PelbeLix
                 bar1.Legend = "Logins";
 
                 ServerChartControl.XTitle.Text = "Months";
-                ServerChartControl.ChartTitle.Text = "Yearly Connection Graph";
                 ServerChartControl.ShowTitlesOnBackground = true;
                 ServerChartControl.YValuesFormat = "{0:N} " + units;
 

@@ -58,7 +58,7 @@ namespace PelbeLix
 			{					
 				ServerOfflinePH.Visible = false;
 				ServerOnlinePH.Visible = false;
-				ServiceController sc = new ServiceController("BMFTP-RELEASE");
+				using (ServiceController sc = new ServiceController("BMFTP-RELEASE"))
 				if(sc.Status.Equals(ServiceControllerStatus.Stopped))
 				{
 					ServerOfflinePH.Visible = true;
@@ -99,7 +99,7 @@ namespace PelbeLix
 
 		private void OnStartFTPService(object sender, EventArgs e)
 		{							
-			ServiceController sc = new ServiceController("BMFTP-RELEASE");
+			using (ServiceController sc = new ServiceController("BMFTP-RELEASE"))
 			if(sc.Status.Equals(ServiceControllerStatus.Stopped))
 			{
 				sc.Start();			
@@ -109,7 +109,7 @@ namespace PelbeLix
 		
 		private void OnStopFTPService(object sender, EventArgs e)
 		{
-			ServiceController sc = new ServiceController("BMFTP-RELEASE");
+			using (ServiceController sc = new ServiceController("BMFTP-RELEASE"))
 			if(sc.Status == ServiceControllerStatus.Running)
 			{
 				sc.Stop();

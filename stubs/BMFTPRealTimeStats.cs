@@ -435,8 +435,8 @@ namespace BMFTPRealTimeStats
 		public int IPRulesProperties { get { return I(); } set { Set(value); } }
 		public int ScriptProperties { get { return I(); } set { Set(value); } }
 		public bool OSAuthentication { get { return B(); } set { Set(value); } }
-		public bool EnableImpersonation { get { return B(); } }
-		public string AuthenticationServer { get { return S(); } }
+		public bool EnableImpersonation { get { return B(); } set { Set(value); } }
+		public string AuthenticationServer { get { return S(); } set { Set(value); } }
 
 		// FolderMode: 0 merge account and group folders, 1 account folders only, 2 group folders only.
 		public bool MergeAccountParentFolders { get { return I("FolderMode") == 0; } set { FolderMode(0, value); } }

@@ -24,6 +24,15 @@ public class AccountTests
 			Assert.Contains(">" + name + "<", page.Html);
 		Assert.Equal("/edituser.aspx?ProfileName=carol", browser.Post(page, page.LinkTarget(">carol<", "Edit User")).Url.PathAndQuery);
 		Assert.EndsWith("/createuser.aspx", browser.Post(browser.Get("users.aspx"), "AddNewUserBtn").Url.AbsolutePath);
+		var undo = site.ChangeState(root => root.Element("users").Add(new XElement("user", new XAttribute("Profilename", "R&D <2026>"))));
+		try
+		{
+			Assert.Contains(">R&amp;D &lt;2026&gt;<", browser.Get("users.aspx").Html);
+		}
+		finally
+		{
+			undo();
+		}
 	}
 
 	[Fact]
@@ -99,6 +108,15 @@ public class AccountTests
 		Assert.Contains(">auditors<", page.Html);
 		Assert.Contains("auditors", Groups());
 		Assert.Equal("/editgroup.aspx?GroupName=auditors", browser.Post(page, page.LinkTarget(">auditors<", "Edit Group")).Url.PathAndQuery);
+		var undo = site.ChangeState(root => root.Element("groups").Add(new XElement("group", new XAttribute("Name", "R&D <2026>"))));
+		try
+		{
+			Assert.Contains(">R&amp;D &lt;2026&gt;<", browser.Get("groups.aspx").Html);
+		}
+		finally
+		{
+			undo();
+		}
 	}
 
 	[Fact]

@@ -27,14 +27,16 @@ public class EditAccountTests
 		+ "SiteEnableUserCheckbox SiteUserInfoCheckbox SiteCloseCheckbox SiteOpenCheckbox SiteTimeCheckbox SiteWhoCheckbox SiteKickCheckbox "
 		+ "EnableRatioCheckbox=ratio/Enable EnableQuotaCheckbox=quota/Enable ShowQuotaUpdatesCheckbox=quota/ShowQuotaUpdates HammerBanTypeDropdownlist=BanType "
 		+ "AntiIdleDropdownlist=IdleType RatioUnitsDropdownlist=ratio/Type QuotaTypeDropdownlist=quota/Type ListenAddressDropDownlist=CustomListenAddress "
-		+ "AuthDropDownList=OSAuthentication?OS_Authentication:Local_Authentication").Split(' ');
+		+ "AuthDropDownList=OSAuthentication?OS_Authentication:Local_Authentication ImpersonateCheckbox=EnableImpersonation AuthServerTextbox=AuthenticationServer").Split(' ');
 	static readonly string[] ProfileFields = ("FolderProfileDropdownList=FolderMode RatioProfileDropdownlist=RatioProperties "
 		+ "QuotaPropertiesDropdownlist=QuotaProperties IPRulesProfileDropdownList=IPRulesProperties ScriptPropertiesDropdownlist=ScriptProperties").Split(' ');
 	static readonly string[] GroupFields = ("GroupNameTextbox=Name VirtualFolderNameTextbox=SharedFolderName MaxUsersTextbox=MaximumLogins "
 		+ "VirtualFolderConfigCheckBox=SeparateSharedFolder AutoCreateGroupAccountFoldersCheckBox=AutoCreateAccountFolders "
 		+ "MaxUsersConfigDropDownList=ApplyMaxUsersToGroup?Apply_to_Group:Apply_to_Accounts").Split(' ');
 
-	XElement Stored(string list, string name) => XDocument.Load(site.StatePath).Root.Element(list).Elements()
+	XElement Stored(string list, string name) => Stored(XDocument.Load(site.StatePath).Root, list, name);
+
+	static XElement Stored(XElement root, string list, string name) => root.Element(list).Elements()
 		.Single(e => (string)(e.Attribute("Profilename") ?? e.Attribute("Name")) == name);
 
 	static string Id(string field) => field.Split('=')[0];
@@ -145,6 +147,15 @@ public class EditAccountTests
 		Assert.All(ProfileFields, f => Assert.True(alice.Disabled(Id(f))));
 		var page = browser.Get("edituser.aspx?ProfileName=bob");
 		Assert.Contains("Editing account: [ bob ] in group: [ staff ]", page.Text);
+		var undo = site.ChangeState(root => Stored(root, "users", "bob").SetAttributeValue("GroupName", "R&D <2026>"));
+		try
+		{
+			Assert.Contains(">R&amp;D &lt;2026&gt;<", browser.Get("edituser.aspx?ProfileName=bob").Html);
+		}
+		finally
+		{
+			undo();
+		}
 		page = browser.Post(page, "EnableRatioCheckbox", fields: new() { ["EnableRatioCheckbox"] = "on" });
 		foreach (var id in new[] { "MaxUsersTextbox", "AllowAnonymousCheckbox", "PortTextbox", "BanIPCheckbox", "SiteKickCheckbox" })
 			Assert.True(page.Disabled(id), id);
@@ -239,5 +250,40 @@ public class EditAccountTests
 		page = SaveChanged(browser, page, "groups", "uploaders", GroupFields, "uploadersx");
 		Assert.Contains(">uploaders<", browser.Post(page, "SaveButton", fields: new() { ["GroupNameTextbox"] = "uploaders" }).Html);
 		Assert.EndsWith("/groups.aspx", browser.Post(browser.Get("editgroup.aspx?GroupName=staff"), "CancelButton").Url.AbsolutePath);
+	}
+
+	[Fact]
+	public void EditPagesOpenAnAccountWithoutARootFolder()
+	{
+		var browser = site.SignedIn();
+		var undo = site.ChangeState(root =>
+		{
+			Stored(root, "users", "carol").Elements("folder").Remove();
+			Stored(root, "groups", "uploaders").Elements("folder").Remove();
+		});
+		try
+		{
+			Assert.Equal("FTP ROOT", Texts(browser.Get("edituser.aspx?ProfileName=carol"), ""));
+			Assert.Contains("Editing group: [ uploaders ]", browser.Get("editgroup.aspx?GroupName=uploaders").Text);
+		}
+		finally
+		{
+			undo();
+		}
+	}
+
+	[Fact]
+	public void SaveKeepsTheAccountWhenANumberFieldIsNotANumber()
+	{
+		var browser = site.SignedIn();
+		foreach (var (path, list, name) in new[] { (Alice, "users", "alice"), ("editgroup.aspx?GroupName=uploaders", "groups", "uploaders") })
+		{
+			var before = Stored(list, name).ToString();
+			var page = browser.Post(browser.Get(path), "SaveButton", fields: new() { ["MaxUsersTextbox"] = "" });
+			Assert.Contains("Not saved: the number fields need whole numbers", page.Text);
+			Assert.Equal(before, Stored(list, name).ToString());
+			Assert.EndsWith(list + ".aspx", browser.Post(page, "SaveButton", fields: new() { ["MaxUsersTextbox"] = "4" }).Url.AbsolutePath);
+			Assert.Equal("4", (string)Stored(list, name).Attribute("MaximumLogins"));
+		}
 	}
 }

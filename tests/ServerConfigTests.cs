@@ -68,6 +68,16 @@ public class ServerConfigTests
 	}
 
 	[Fact]
+	public void SaveKeepsTheSettingsWhenANumberFieldIsNotANumber()
+	{
+		var before = Settings().ToString();
+		var page = Open(out var browser);
+		page = browser.Post(page, "SaveButton", fields: new() { ["ServerNameTextbox"] = "Other FTP", ["StatusUpdateResolutionTextbox"] = "" });
+		Assert.Contains("Not saved: the number fields need whole numbers", page.Text);
+		Assert.Equal(before, Settings().ToString());
+	}
+
+	[Fact]
 	public void EachCheckboxEnablesItsFieldsAtOnce()
 	{
 		var page = Open(out var browser);

@@ -78,6 +78,15 @@ public class ServerPagesTests
 		var page = browser.Get("clients.aspx");
 		Assert.Contains("3 alice 192.168.1.23", page.Text);
 		Assert.Contains("1204.5 / 88342.25 3 / 17 Downloading /pub/iso/netinst.iso /pub/iso", page.Text);
+		var undo = site.ChangeState(root => root.Descendants("client").First().SetAttributeValue("CurrentFolder", "/pub/<new>"));
+		try
+		{
+			Assert.Contains(">/pub/&lt;new&gt;<", browser.Post(page, button: "Button1").Html);
+		}
+		finally
+		{
+			undo();
+		}
 		page = browser.Post(page, page.LinkTarget(">203.0.113.50<", "Kick User"));
 		Assert.DoesNotContain("203.0.113.50", page.Text);
 		Assert.DoesNotContain(XDocument.Load(site.StatePath).Descendants("client"), c => (string)c.Attribute("ClientID") == "12");
@@ -95,6 +104,17 @@ public class ServerPagesTests
 		Assert.Contains("2026-12-13 08:09:20 /incoming/notes.docx (1180 KB)", page.Text);
 		Assert.Contains("[08:02:13] 230 User alice logged in", page.Text);
 		Assert.Contains("[08:02:12]&nbsp;USER&nbsp;alice", page.Html);
+		var undo = site.ChangeState(root => root.Descendants("client").First().Add(new XElement("download", "/pub/<new>.txt"), new XElement("log", "MKD <new>")));
+		try
+		{
+			page = browser.Get(page.Url.PathAndQuery);
+			Assert.Contains(">/pub/&lt;new&gt;.txt<", page.Html);
+			Assert.Contains(">MKD&nbsp;&lt;new&gt;<", page.Html);
+		}
+		finally
+		{
+			undo();
+		}
 	}
 
 	[Fact]
