@@ -162,7 +162,6 @@ namespace PelbeLix
 		/// </summary>
 		private void UpdateScriptsDatagrid()
 		{
-			CServerClass ServerObject = new CServerClass();
 			if (Request.Params["GroupName"] != null)
 			{
 				string objectName = "groupobject:" + Request.Params["GroupName"];
@@ -210,7 +209,6 @@ namespace PelbeLix
 		/// </summary>
 		private void UpdateIPRulesDatagrid()
 		{
-			CServerClass ServerObject = new CServerClass();
 			if (Request.Params["GroupName"] != null)
 			{
 				string GroupObjectName = "groupobject:" + Request.Params["GroupName"];
@@ -271,7 +269,6 @@ namespace PelbeLix
 		/// </summary>
 		private void RefreshData()
 		{
-			CServerClass ServerObject = new CServerClass();
 			EditGroupSubTitleLabel.Text  = "No group selected to display or edit";
 			// The tabs stay hidden unless the group opens successfully.
 			GroupEditTabStrip.Visible					= 
@@ -1262,7 +1259,6 @@ namespace PelbeLix
 
 		public void IPRulesDataGrid_UpdateCommand(object source, DataGridCommandEventArgs e)
 		{
-			CServerClass ServerObject										= new CServerClass();
 			if (Request.Params["GroupName"] != null)
 			{
 				string objectName											= "groupobject:" + Request.Params["GroupName"];
@@ -1312,7 +1308,6 @@ namespace PelbeLix
 		}
 		public void IPRulesDataGrid_DeleteCommand(object source, DataGridCommandEventArgs e)
 		{
-			CServerClass ServerObject										= new CServerClass();
 			if (Request.Params["GroupName"] != null)
 			{
 				string objectName											= "groupobject:" + Request.Params["GroupName"];
@@ -1340,7 +1335,6 @@ namespace PelbeLix
 
 		private void AddNewIPRuleButton_Click(object sender, EventArgs e)
 		{
-			CServerClass ServerObject										= new CServerClass();
 			if (Request.Params["GroupName"] != null)
 			{
 				string objectName											= "groupobject:" + Request.Params["GroupName"];
@@ -1363,7 +1357,6 @@ namespace PelbeLix
 		}
 		public void ScriptsListDatagrid_DeleteCommand(object source, DataGridCommandEventArgs e)
 		{
-			CServerClass ServerObject										= new CServerClass();
 			if (Request.Params["GroupName"] != null)
 			{
 				string objectName											= "groupobject:" + Request.Params["GroupName"];
@@ -1382,7 +1375,6 @@ namespace PelbeLix
 		}
 		private void AddScriptButton_Click(object sender, EventArgs e)
 		{
-			CServerClass ServerObject										= new CServerClass();
 			if (Request.Params["GroupName"] != null)
 			{
 				string objectName											= "groupobject:" + Request.Params["GroupName"];

@@ -330,8 +330,6 @@ namespace PelbeLix
 
 		private void UpdateScriptsDatagrid()
 		{
-			BMFTPRealTimeStats.CServerClass Server = new BMFTPRealTimeStats.CServerClass();
-
 			if (Request.Params["ProfileName"] != null)
 			{
 				string curUser = "userobject:" + Request.Params["ProfileName"];
@@ -368,8 +366,6 @@ namespace PelbeLix
 
 		private void UpdateIPRulesDatagrid()
 		{
-			BMFTPRealTimeStats.CServerClass Server = new BMFTPRealTimeStats.CServerClass();
-
 			if (Request.Params["ProfileName"] != null)
 			{
 				string curUser = "userobject:" + Request.Params["ProfileName"];
@@ -423,8 +419,6 @@ namespace PelbeLix
 
 		private void RefreshData()
 		{
-			BMFTPRealTimeStats.CServerClass Server = new BMFTPRealTimeStats.CServerClass();
-
 			EditUserSubTitleLabel.Text = "No user accounts to display and edit";
 			UserEditTabStrip.Visible = UserEditMultiPage.Visible = false;
 			if (Request.Params["ProfileName"] != null)
@@ -1481,8 +1475,6 @@ namespace PelbeLix
 
 		public void IPRulesDataGrid_UpdateCommand(object source, DataGridCommandEventArgs e)
 		{
-			BMFTPRealTimeStats.CServerClass Server = new BMFTPRealTimeStats.CServerClass();
-			
 			if (Request.Params["ProfileName"] != null)
 			{
 				string curUser = "userobject:" + Request.Params["ProfileName"];
@@ -1526,8 +1518,6 @@ namespace PelbeLix
 
 		public void IPRulesDataGrid_DeleteCommand(object source, DataGridCommandEventArgs e) 
 		{
-			BMFTPRealTimeStats.CServerClass Server = new BMFTPRealTimeStats.CServerClass();
-			
 			if (Request.Params["ProfileName"] != null)
 			{
 				string curUser = "userobject:" + Request.Params["ProfileName"];
@@ -1557,8 +1547,6 @@ namespace PelbeLix
 
 		private void AddNewIPRuleButton_Click(object sender, System.EventArgs e)
 		{
-			BMFTPRealTimeStats.CServerClass Server = new BMFTPRealTimeStats.CServerClass();
-			
 			if (Request.Params["ProfileName"] != null)
 			{
 				string curUser = "userobject:" + Request.Params["ProfileName"];
@@ -1581,8 +1569,6 @@ namespace PelbeLix
 
 		public void ScriptsListDatagrid_DeleteCommand(object source, DataGridCommandEventArgs e)
 		{
-			BMFTPRealTimeStats.CServerClass Server = new BMFTPRealTimeStats.CServerClass();
-			
 			if (Request.Params["ProfileName"] != null)
 			{
 				string curUser = "userobject:" + Request.Params["ProfileName"];
@@ -1600,8 +1586,6 @@ namespace PelbeLix
 
 		private void AddScriptButton_Click(Object sender, EventArgs e)
 		{
-			BMFTPRealTimeStats.CServerClass Server = new BMFTPRealTimeStats.CServerClass();
-
 			if (Request.Params["ProfileName"] != null)
 			{
 				string curUser = "userobject:" + Request.Params["ProfileName"];

@@ -160,7 +160,6 @@ namespace PelbeLix
 		{
 			// create new objects
 
-			CServerClass ServerObject = new CServerClass();
 			CServerSettingsClass ServerSettings = new CServerSettingsClass();
 			
 			// load data
@@ -267,7 +266,6 @@ namespace PelbeLix
 				// SSL
 
 				CCertificateHelperClass CertHelper;
-				string HashID;
 				ListItem Item;
 				Object[] Certificates;
 
