@@ -53,7 +53,6 @@ namespace PelbeLix
 		{
 			// Rebuilds the status table from the live server and resets the button states. Rows
 			// appear in the order they are added.
-			bool bTrue = true; 
 			string units = "";
 			BMFTPRealTimeStats.CServerClass iserver = new BMFTPRealTimeStats.CServerClass();
 
@@ -185,9 +184,9 @@ namespace PelbeLix
 			// other three buttons need the server to be online.
 			using (System.ServiceProcess.ServiceController iService = new System.ServiceProcess.ServiceController("BMFTP-RELEASE"))
 				OnlineBtn.Enabled = (iserver.IsOnline == false && iService.Status.Equals(System.ServiceProcess.ServiceControllerStatus.Running) == true);
-			OfflineBtn.Enabled = (iserver.IsOnline == bTrue);
-			SiteOpenBtn.Enabled = (iserver.IsOnline == bTrue);
-			SiteCloseBtn.Enabled = (iserver.IsOnline == bTrue);
+			OfflineBtn.Enabled = iserver.IsOnline;
+			SiteOpenBtn.Enabled = iserver.IsOnline;
+			SiteCloseBtn.Enabled = iserver.IsOnline;
 		}
 
 		/** Check Authentication token **/

@@ -31,8 +31,7 @@ namespace PelbeLix
 	
 		private void RefreshData( )
 		{
-			bool enable = true;
-			SelectGroupLabel.Enabled = GroupsDropDownList.Enabled = GroupAccountRadioButton.Checked == enable;			
+			SelectGroupLabel.Enabled = GroupsDropDownList.Enabled = GroupAccountRadioButton.Checked;			
 		}
 		private bool CheckAuthentication()
 		{

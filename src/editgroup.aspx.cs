@@ -649,8 +649,8 @@ namespace PelbeLix
 				string[] NodeData = node.NodeData.Split(":".ToCharArray());
 				if (NodeData.Length >= 3)
 				{
-					string GroupName		= (string)NodeData[0];
-					string FolderType		= (string)NodeData[1];
+					string GroupName		= NodeData[0];
+					string FolderType		= NodeData[1];
 					// The third field must always parse as an integer, or Convert.ToInt32 throws.
 					// That is why the FTP ROOT node uses "virtualbuttons:0" rather than a bare
 					// type.
@@ -781,8 +781,8 @@ namespace PelbeLix
 				string[] NodeData = node.NodeData.Split(":".ToCharArray());
 				if (NodeData.Length >= 3)
 				{
-					string GroupName		= (string)NodeData[0];
-					string FolderType		= (string)NodeData[1];
+					string GroupName		= NodeData[0];
+					string FolderType		= NodeData[1];
 					int FolderID			= Convert.ToInt32(NodeData[2]);
 
 					string objectName		= "groupobject:" + GroupName;
@@ -918,8 +918,8 @@ namespace PelbeLix
 				string[] NodeData = node.NodeData.Split(":".ToCharArray());
 				if (NodeData.Length >= 3)
 				{
-					string GroupName		= (string)NodeData[0];
-					string FolderType		= (string)NodeData[1];
+					string GroupName		= NodeData[0];
+					string FolderType		= NodeData[1];
 					int FolderID			= Convert.ToInt32(NodeData[2]);
 
 					string objectName		= "groupobject:" + GroupName;
@@ -985,8 +985,8 @@ namespace PelbeLix
 				string[] NodeData = node.NodeData.Split(":".ToCharArray());
 				if (NodeData.Length >= 3)
 				{
-					string GroupName		= (string)NodeData[0];
-					string FolderType		= (string)NodeData[1];
+					string GroupName		= NodeData[0];
+					string FolderType		= NodeData[1];
 					int FolderID			= Convert.ToInt32(NodeData[2]);
 
 					string objectName		= "groupobject:" + GroupName;
@@ -1040,8 +1040,8 @@ namespace PelbeLix
 				string[] NodeData = node.NodeData.Split(":".ToCharArray());
 				if (NodeData.Length >= 3)
 				{
-					string GroupName		= (string)NodeData[0];
-					string FolderType		= (string)NodeData[1];
+					string GroupName		= NodeData[0];
+					string FolderType		= NodeData[1];
 					int FolderID			= Convert.ToInt32(NodeData[2]);
 
 					string objectName		= "groupobject:" + GroupName;
@@ -1078,8 +1078,8 @@ namespace PelbeLix
 				string[] NodeData = node.NodeData.Split(":".ToCharArray());
 				if (NodeData.Length >= 3)
 				{
-					string GroupName		= (string)NodeData[0];
-					string FolderType		= (string)NodeData[1];
+					string GroupName		= NodeData[0];
+					string FolderType		= NodeData[1];
 					int FolderID			= Convert.ToInt32(NodeData[2]);
 
 					string objectName		= "groupobject:" + GroupName;

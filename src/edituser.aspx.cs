@@ -190,7 +190,7 @@ namespace PelbeLix
 
 			if (Request.Params["ProfileName"] != null)
 			{
-				string curUser = "userobject:" + Request.Params["ProfileName"].ToString();
+				string curUser = "userobject:" + Request.Params["ProfileName"];
 				if (Session[curUser] != null)
 				{
 					BMFTPRealTimeStats.CUserClass User = 

@@ -115,7 +115,7 @@ namespace PelbeLix
 			CServerClass Server = new CServerClass();
 			// The key comes from view state, since the grid is not rebound before events run on
 			// postback.
-			Server.RemoveIPBan((string)(BansDataGrid.DataKeys[e.Item.ItemIndex].ToString()));
+			Server.RemoveIPBan(BansDataGrid.DataKeys[e.Item.ItemIndex].ToString());
 			// Blocks this request for one second between lifting the ban and reading the list
 			// back.
 			System.Threading.Thread.Sleep(1000);

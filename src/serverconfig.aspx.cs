@@ -651,8 +651,8 @@ namespace PelbeLix
 
 					// Controls[0] of cells 0 and 1 must be the edit-mode text box and dropdown.
 					// The casts throw if the columns change type or order.
-					TextBox IPMask			= (TextBox)((TableRow)(e.Item)).Cells[0].Controls[0];
-					DropDownList Type	= (DropDownList)((TableRow)(e.Item)).Cells[1].Controls[0];
+					TextBox IPMask			= (TextBox)e.Item.Cells[0].Controls[0];
+					DropDownList Type	= (DropDownList)e.Item.Cells[1].Controls[0];
 
 					RestrictionsObject.SetHostIPMask(GUID,IPMask.Text);
 
@@ -893,8 +893,8 @@ namespace PelbeLix
 				{
 					string GUID = ExclusionsDatagrid.DataKeys[e.Item.ItemIndex].ToString();
 
-					TextBox IPMask			= (TextBox)((TableRow)(e.Item)).Cells[0].Controls[0];
-					DropDownList Type	= (DropDownList)((TableRow)(e.Item)).Cells[1].Controls[0];
+					TextBox IPMask			= (TextBox)e.Item.Cells[0].Controls[0];
+					DropDownList Type	= (DropDownList)e.Item.Cells[1].Controls[0];
 
 					ExclusionsObject.SetHostIPMask(GUID,IPMask.Text);
 
@@ -976,8 +976,8 @@ namespace PelbeLix
 				{
 					string GUID = ScriptsDatagrid.DataKeys[e.Item.ItemIndex].ToString();
 
-					DropDownList StartTypeList= (DropDownList)((TableRow)(e.Item)).Cells[2].Controls[0];
-					DropDownList EnableList	= (DropDownList)((TableRow)(e.Item)).Cells[3].Controls[0];
+					DropDownList StartTypeList= (DropDownList)e.Item.Cells[2].Controls[0];
+					DropDownList EnableList	= (DropDownList)e.Item.Cells[3].Controls[0];
 
 					// Anything other than "Automatic" becomes manual, and anything other than
 					// "True" disables the script.

@@ -23,7 +23,7 @@ namespace PelbeLix
 		private void RefreshData()
 		{
 			BMFTPRealTimeStats.CServerClass ServerApps = new BMFTPRealTimeStats.CServerClass();
-			object[] strLogs = (object[])(object)ServerApps.GetServerLogs();
+			object[] strLogs = (object[])ServerApps.GetServerLogs();
 
 			// The box posts its old text back, so it is emptied before the logs are read into it.
 			ServerLogsTextBox.Text = "";

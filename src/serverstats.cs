@@ -219,7 +219,6 @@ namespace PelbeLix
                 for(i=0;i<24;i++)
                 {
                     float db1 = 0;
-                    int hr = (int)i;
 
                     // Every bar is scaled by the unit chosen from the maximum, so smaller bars can
                     // show as fractions. Example: 512 KB in an hour when the maximum is 2048 KB is
@@ -227,23 +226,23 @@ namespace PelbeLix
                     if(units == "KB")
                     {
                         // ADDING BARS
-                        bar1.Data.Add(new ChartPoint(hr.ToString(),downloaded[i]));
-                        bar2.Data.Add(new ChartPoint(hr.ToString(),uploaded[i]));
+                        bar1.Data.Add(new ChartPoint(i.ToString(),downloaded[i]));
+                        bar2.Data.Add(new ChartPoint(i.ToString(),uploaded[i]));
                     }
                     else if(units == "MB")
                     {
                         db1 = downloaded[i]/1024;
-                        bar1.Data.Add(new ChartPoint(hr.ToString(),db1));
+                        bar1.Data.Add(new ChartPoint(i.ToString(),db1));
                         db1 = uploaded[i]/1024;
-                        bar2.Data.Add(new ChartPoint(hr.ToString(),db1));
+                        bar2.Data.Add(new ChartPoint(i.ToString(),db1));
                     }
                     else if(units == "GB")
                     {
                         // Example: 5,242,880 KB divided by 1024 twice gives 5.00 GB.
                         db1 = downloaded[i]/1024/1024;
-                        bar1.Data.Add(new ChartPoint(hr.ToString(),db1));
+                        bar1.Data.Add(new ChartPoint(i.ToString(),db1));
                         db1 = uploaded[i]/1024/1024;
-                        bar2.Data.Add(new ChartPoint(hr.ToString(),db1));
+                        bar2.Data.Add(new ChartPoint(i.ToString(),db1));
                     }
                 }
 
