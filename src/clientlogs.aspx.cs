@@ -32,56 +32,56 @@ namespace PelbeLix
 				if(Clobj != null)
 				{
 					Array Histories = (Array)Clobj.GetDownloadHistory();
-					DataSet obj = new DataSet("DH");
+					DataSet ds = new DataSet("DH");
 					
-					obj.Tables.Add(); 
-					obj.Tables[0].Columns.Add("Download History");
+					ds.Tables.Add(); 
+					ds.Tables[0].Columns.Add("Download History");
 					foreach(string str in Histories)
 					{
 						if(str.Length > 0)
 						{
-							DataRow objRow = obj.Tables[0].NewRow();
+							DataRow objRow = ds.Tables[0].NewRow();
 							objRow["Download History"] = Server.HtmlEncode(str);
-							obj.Tables[0].Rows.Add(objRow);
+							ds.Tables[0].Rows.Add(objRow);
 						}
 					}
-					DownloadsDataGrid.DataSource = obj;
+					DownloadsDataGrid.DataSource = ds;
 					DownloadsDataGrid.DataBind();
 
 					Histories = (Array)Clobj.GetUploadHistory( );
-					obj = new DataSet("UH");					
-					obj.Tables.Add();
-					obj.Tables[0].Columns.Add("Upload History");										
+					ds = new DataSet("UH");					
+					ds.Tables.Add();
+					ds.Tables[0].Columns.Add("Upload History");										
 
 					foreach(string str in Histories)
 					{
 						if(str.Length > 0)
 						{
-							DataRow objRow = obj.Tables[0].NewRow();
+							DataRow objRow = ds.Tables[0].NewRow();
 							objRow["Upload History"] = Server.HtmlEncode(str);
-							obj.Tables[0].Rows.Add(objRow);
+							ds.Tables[0].Rows.Add(objRow);
 						}
 					}					
-					UploadsDatagrid.DataSource = obj;
+					UploadsDatagrid.DataSource = ds;
 					UploadsDatagrid.DataBind();
 
 
 					// Client Logs
 					Histories = (Array)Clobj.GetClientLogs( );
-					obj = new DataSet("CLOGS");					
-					obj.Tables.Add();
-					obj.Tables[0].Columns.Add("Client Logs");										
+					ds = new DataSet("CLOGS");					
+					ds.Tables.Add();
+					ds.Tables[0].Columns.Add("Client Logs");										
 
 					foreach(string str in Histories)
 					{
 						if(str.Length > 0)
 						{
-							DataRow objRow = obj.Tables[0].NewRow();
+							DataRow objRow = ds.Tables[0].NewRow();
 							objRow["Client Logs"] = Server.HtmlEncode(str).Replace(" ", "&nbsp;");
-							obj.Tables[0].Rows.Add(objRow);
+							ds.Tables[0].Rows.Add(objRow);
 						}
 					}					
-					ClientLogsDatagrid.DataSource = obj;
+					ClientLogsDatagrid.DataSource = ds;
 					ClientLogsDatagrid.DataBind();
 				}
 			}

@@ -174,7 +174,7 @@ namespace PelbeLix
 					{                        
 						object[] ScriptList = (object[])GroupObject.GetScriptsIDList();
 
-						DataSet dSet = new DataSet("IPRules");
+						DataSet dSet = new DataSet("Scripts");
 						dSet.Tables.Add();
 
 						dSet.Tables[0].Columns.Add("Script Name");
@@ -295,10 +295,10 @@ namespace PelbeLix
 					this.ListenAddressDropDownlist.Items.Add("Default");
 					
 					// Populate interfaces that we can bind to...
-					CServerSettingsClass localServer = new CServerSettingsClass();
-					if (localServer != null)
+					CServerSettingsClass ServerSettings = new CServerSettingsClass();
+					if (ServerSettings != null)
 					{
-						object[] Interfaces = (object[])localServer.GetAllInterfaces();
+						object[] Interfaces = (object[])ServerSettings.GetAllInterfaces();
 						foreach(string interfaceValue in Interfaces)
 						{
 							this.ListenAddressDropDownlist.Items.Add(new ListItem(interfaceValue, interfaceValue));

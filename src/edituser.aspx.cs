@@ -340,7 +340,7 @@ namespace PelbeLix
 					if ((User != null) && (serverscripts != null))
 					{
 						object[] id_guids = (object[])User.GetScriptsIDList();
-						DataSet ds = new DataSet("IPRules");
+						DataSet ds = new DataSet("Scripts");
 
 						ds.Tables.Add();
 						ds.Tables[0].Columns.Add("Script Name");

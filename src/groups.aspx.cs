@@ -36,10 +36,10 @@ namespace PelbeLix
 			{
 				if (Group.Length>0)
 				{
-					DataRow NewUserRow;
-					NewUserRow = GroupNames.Tables[0].NewRow();
-					NewUserRow["Group Name"] = Group;
-					GroupNames.Tables[0].Rows.Add(NewUserRow);
+					DataRow NewGroupRow;
+					NewGroupRow = GroupNames.Tables[0].NewRow();
+					NewGroupRow["Group Name"] = Group;
+					GroupNames.Tables[0].Rows.Add(NewGroupRow);
 				}
 			}
 

@@ -23,23 +23,23 @@ namespace PelbeLix
 		private void RefreshData()
 		{
 			CServerClass Server = new CServerClass();
-			Array UserNameArray = (Array)(Server.GetIPBanList());
-		  DataSet UserNames = new DataSet("BL");
-			UserNames.Tables.Add();
-			UserNames.Tables[0].Columns.Add("IP Address");
+			Array BanList = (Array)(Server.GetIPBanList());
+		  DataSet BannedIPs = new DataSet("BL");
+			BannedIPs.Tables.Add();
+			BannedIPs.Tables[0].Columns.Add("IP Address");
 		
-			foreach (string UserName in UserNameArray)
+			foreach (string IPAddress in BanList)
 			{
-				if (UserName.Length>0)
+				if (IPAddress.Length>0)
 				{
-					DataRow NewUserRow;
-					NewUserRow = UserNames.Tables[0].NewRow();
-					NewUserRow["IP Address"] = UserName;
-					UserNames.Tables[0].Rows.Add(NewUserRow);
+					DataRow NewBanRow;
+					NewBanRow = BannedIPs.Tables[0].NewRow();
+					NewBanRow["IP Address"] = IPAddress;
+					BannedIPs.Tables[0].Rows.Add(NewBanRow);
 				}
 			}
 			
-			BansDataGrid.DataSource=UserNames;
+			BansDataGrid.DataSource=BannedIPs;
 			// The address is the data key, so the delete command can find which ban to lift from
 			// the row index.
 			BansDataGrid.DataKeyField="IP Address";

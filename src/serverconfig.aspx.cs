@@ -404,25 +404,25 @@ namespace PelbeLix
 
 					// set drop down for script execution type
 
-					ArrayList DropDownList = new ArrayList();
+					ArrayList Choices = new ArrayList();
 
-					DropDownList.Add("Automatic");	//0
-					DropDownList.Add("Manual");		//1
+					Choices.Add("Automatic");	//0
+					Choices.Add("Manual");		//1
 
 					// Columns[2] and Columns[3] are the grid's own column positions and must be
 					// custom dropdown columns, or the cast throws.
 					MyCustomColumn.DropDownColumn MyDropDownColumn1 = (MyCustomColumn.DropDownColumn)ScriptsDatagrid.Columns[2];
-					MyDropDownColumn1.DataSource = DropDownList;
+					MyDropDownColumn1.DataSource = Choices;
 
 					// set drop down for enabled state
 
-					DropDownList = new ArrayList();
+					Choices = new ArrayList();
 
-					DropDownList.Add("True");		//0
-					DropDownList.Add("False");		//1
+					Choices.Add("True");		//0
+					Choices.Add("False");		//1
 
 					MyCustomColumn.DropDownColumn MyDropDownColumn2 = (MyCustomColumn.DropDownColumn)ScriptsDatagrid.Columns[3];
-					MyDropDownColumn2.DataSource = DropDownList;
+					MyDropDownColumn2.DataSource = Choices;
 
 					// bind
 
@@ -477,13 +477,13 @@ namespace PelbeLix
 
 					// set drop down for deny allow type
 
-					ArrayList DropDownList = new ArrayList();
+					ArrayList Choices = new ArrayList();
 
-					DropDownList.Add("Allow");	//0
-					DropDownList.Add("Deny");		//1
+					Choices.Add("Allow");	//0
+					Choices.Add("Deny");		//1
 
 					MyCustomColumn.DropDownColumn MyDropDownColumn = (MyCustomColumn.DropDownColumn)DomainsDataGrid.Columns[1];
-					MyDropDownColumn.DataSource = DropDownList;
+					MyDropDownColumn.DataSource = Choices;
 
 					// bind
 
@@ -558,18 +558,18 @@ namespace PelbeLix
 
 					// set drop down for exclusion type
 
-					ArrayList DropDownList = new ArrayList();
+					ArrayList Choices = new ArrayList();
 
 					// These texts must match the display strings above and the comparisons in
 					// ExclusionsDatagrid_UpdateCommand.
-					DropDownList.Add("Bandwidth Caps");	//0
-					DropDownList.Add("FXP Client");		//1
-					DropDownList.Add("FXP Server");		//2
-					DropDownList.Add("Retry Ban");		//3
-					DropDownList.Add("Hammer Ban");		//4
+					Choices.Add("Bandwidth Caps");	//0
+					Choices.Add("FXP Client");		//1
+					Choices.Add("FXP Server");		//2
+					Choices.Add("Retry Ban");		//3
+					Choices.Add("Hammer Ban");		//4
 
 					MyCustomColumn.DropDownColumn MyDropDownColumn = (MyCustomColumn.DropDownColumn)ExclusionsDatagrid.Columns[1];
-					MyDropDownColumn.DataSource = DropDownList;
+					MyDropDownColumn.DataSource = Choices;
 
 					// bind
 

@@ -22,8 +22,8 @@ namespace PelbeLix
 
 		private void RefreshData()
 		{
-			BMFTPRealTimeStats.CServerClass ServerApps = new BMFTPRealTimeStats.CServerClass();
-			object[] strLogs = (object[])ServerApps.GetServerLogs();
+			BMFTPRealTimeStats.CServerClass ServerObject = new BMFTPRealTimeStats.CServerClass();
+			object[] strLogs = (object[])ServerObject.GetServerLogs();
 
 			// The box posts its old text back, so it is emptied before the logs are read into it.
 			ServerLogsTextBox.Text = "";

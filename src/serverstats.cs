@@ -167,45 +167,45 @@ namespace PelbeLix
 
             DataSet mydataset = new DataSet();
             OleDbConnection conn = new OleDbConnection(csrv.ConnectionString);
-            OleDbDataAdapter accessAdapter = new OleDbDataAdapter(query, conn);
+            OleDbDataAdapter adapter = new OleDbDataAdapter(query, conn);
 			if(csrv.IsSQLProvider)
 			{
 				// OLE DB binds "?" markers by position, not by name, so these names are labels
 				// only and the number of Add calls must match the number of markers.
-				accessAdapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
-				accessAdapter.SelectCommand.Parameters.Add("@d2",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
-				accessAdapter.SelectCommand.Parameters.Add("@d3",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d2",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d3",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
 			}
 			else
 			{
-                accessAdapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
+                adapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
 			}
 
             // Fill opens the closed connection itself and closes it again when it finishes.
-            accessAdapter.Fill(mydataset);
-            DataTable botTable = mydataset.Tables[0];
+            adapter.Fill(mydataset);
+            DataTable statsTable = mydataset.Tables[0];
 
             // The chart is emptied and titled first, so a query without rows shows an empty chart
             // rather than the one drawn before.
             ServerChartControl.Charts.Clear();
             ServerChartControl.ChartTitle.Text = "Daily Data Transfer Graph";
-            if(botTable.Rows.Count>0)
+            if(statsTable.Rows.Count>0)
             {
                 // db_max is the largest value across both series, so downloads and uploads share
                 // one unit and the two bar sets stay comparable.
                 double db_max = 0;
                 int i;
-                for(i=0;i<botTable.Rows.Count;i++)
+                for(i=0;i<statsTable.Rows.Count;i++)
                 {
-                    double db = Convert.ToDouble(botTable.Rows[i]["kdsum"]);
+                    double db = Convert.ToDouble(statsTable.Rows[i]["kdsum"]);
                     // DatePart hour is 0 to 23 and indexes the array directly. The lookup "hour"
                     // finds the [Hour] alias because DataRow column lookup falls back to a
                     // case-insensitive match.
-                    downloaded[Convert.ToInt32(botTable.Rows[i]["hour"])] = (float)db;
+                    downloaded[Convert.ToInt32(statsTable.Rows[i]["hour"])] = (float)db;
                     if(db>db_max)
                         db_max = db;
-                    db = Convert.ToDouble(botTable.Rows[i]["kusum"]);
-                    uploaded[Convert.ToInt32(botTable.Rows[i]["hour"])] = (float)db;
+                    db = Convert.ToDouble(statsTable.Rows[i]["kusum"]);
+                    uploaded[Convert.ToInt32(statsTable.Rows[i]["hour"])] = (float)db;
                     if(db>db_max)
                         db_max = db;
                 }
@@ -316,35 +316,35 @@ namespace PelbeLix
 
             DataSet mydataset = new DataSet();
             OleDbConnection conn = new OleDbConnection(csrv.ConnectionString);
-            OleDbDataAdapter accessAdapter = new OleDbDataAdapter(query, conn);
+            OleDbDataAdapter adapter = new OleDbDataAdapter(query, conn);
 			if(csrv.IsSQLProvider)
 			{
-				accessAdapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
-				accessAdapter.SelectCommand.Parameters.Add("@d2",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d2",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
 			}
 			else
 			{
-				accessAdapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
 			}
 
-            accessAdapter.Fill(mydataset);
-            DataTable botTable = mydataset.Tables[0];
+            adapter.Fill(mydataset);
+            DataTable statsTable = mydataset.Tables[0];
 
             ServerChartControl.Charts.Clear();
             ServerChartControl.ChartTitle.Text = "Monthly Data Transfer Graph";
-            if(botTable.Rows.Count>0)
+            if(statsTable.Rows.Count>0)
             {
                 double db_max = 0;
                 int i;
-                for(i=0;i<botTable.Rows.Count;i++)
+                for(i=0;i<statsTable.Rows.Count;i++)
                 {
-                    double db = Convert.ToDouble(botTable.Rows[i]["kdsum"]);
+                    double db = Convert.ToDouble(statsTable.Rows[i]["kdsum"]);
                     // Day numbers start at 1, so one is subtracted to get the array index.
-                    downloaded[Convert.ToInt32(botTable.Rows[i]["day"])-1] = (float)db;
+                    downloaded[Convert.ToInt32(statsTable.Rows[i]["day"])-1] = (float)db;
                     if(db>db_max)
                         db_max = db;
-                    db = Convert.ToDouble(botTable.Rows[i]["kusum"]);
-                    uploaded[Convert.ToInt32(botTable.Rows[i]["day"])-1] = (float)db;
+                    db = Convert.ToDouble(statsTable.Rows[i]["kusum"]);
+                    uploaded[Convert.ToInt32(statsTable.Rows[i]["day"])-1] = (float)db;
                     if(db>db_max)
                         db_max = db;
                 }
@@ -449,35 +449,35 @@ namespace PelbeLix
 
             DataSet mydataset = new DataSet();
             OleDbConnection conn = new OleDbConnection(csrv.ConnectionString);
-            OleDbDataAdapter accessAdapter = new OleDbDataAdapter(query, conn);
+            OleDbDataAdapter adapter = new OleDbDataAdapter(query, conn);
 			if(csrv.IsSQLProvider)
 			{
-				accessAdapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
 			}
 			else
 			{
-                accessAdapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
+                adapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
 			}
 
-            accessAdapter.Fill(mydataset);
-            DataTable botTable = mydataset.Tables[0];
+            adapter.Fill(mydataset);
+            DataTable statsTable = mydataset.Tables[0];
 
             ServerChartControl.Charts.Clear();
             ServerChartControl.ChartTitle.Text = "Yearly Data Transfer Graph";
-            if(botTable.Rows.Count>0)
+            if(statsTable.Rows.Count>0)
             {
                 double db_max = 0;
                 int i;
-                for(i=0;i<botTable.Rows.Count;i++)
+                for(i=0;i<statsTable.Rows.Count;i++)
                 {
-                    double db = Convert.ToDouble(botTable.Rows[i]["kdsum"]);
+                    double db = Convert.ToDouble(statsTable.Rows[i]["kdsum"]);
                     // DatePart month is 1 to 12, so one is subtracted to index both the arrays and
                     // the months labels.
-                    downloaded[Convert.ToInt32(botTable.Rows[i]["month"])-1] = (float)db;
+                    downloaded[Convert.ToInt32(statsTable.Rows[i]["month"])-1] = (float)db;
                     if(db>db_max)
                         db_max = db;
-                    db = Convert.ToDouble(botTable.Rows[i]["kusum"]);
-                    uploaded[Convert.ToInt32(botTable.Rows[i]["month"])-1] = (float)db;
+                    db = Convert.ToDouble(statsTable.Rows[i]["kusum"]);
+                    uploaded[Convert.ToInt32(statsTable.Rows[i]["month"])-1] = (float)db;
                     if(db>db_max)
                         db_max = db;
                 }
@@ -577,32 +577,32 @@ namespace PelbeLix
 
             DataSet mydataset = new DataSet();
             OleDbConnection conn = new OleDbConnection(csrv.ConnectionString);
-            OleDbDataAdapter accessAdapter = new OleDbDataAdapter(query, conn);
+            OleDbDataAdapter adapter = new OleDbDataAdapter(query, conn);
 			if(csrv.IsSQLProvider)
 			{
-				accessAdapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
-				accessAdapter.SelectCommand.Parameters.Add("@d2",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
-				accessAdapter.SelectCommand.Parameters.Add("@d3",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d2",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d3",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
 			}
 			else
 			{
-				accessAdapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
 			}
 
-            accessAdapter.Fill(mydataset);
-            DataTable botTable = mydataset.Tables[0];
+            adapter.Fill(mydataset);
+            DataTable statsTable = mydataset.Tables[0];
 
             ServerChartControl.Charts.Clear();
             ServerChartControl.ChartTitle.Text = "Daily Connection Graph";
-            if(botTable.Rows.Count>0)
+            if(statsTable.Rows.Count>0)
             {
                 int i;
-                for(i=0;i<botTable.Rows.Count;i++)
+                for(i=0;i<statsTable.Rows.Count;i++)
                 {
                     // Count returns an integer, and it is stored as float only because ChartPoint
                     // takes the value from this array.
-                    double db = Convert.ToDouble(botTable.Rows[i]["logincount"]);
-                    logins[Convert.ToInt32(botTable.Rows[i]["hour"])] = (float)db;
+                    double db = Convert.ToDouble(statsTable.Rows[i]["logincount"]);
+                    logins[Convert.ToInt32(statsTable.Rows[i]["hour"])] = (float)db;
                 }
                 MyColumnChart bar1 = new MyColumnChart();
                 for(i=0;i<24;i++)
@@ -664,29 +664,29 @@ namespace PelbeLix
 
             DataSet mydataset = new DataSet();
             OleDbConnection conn = new OleDbConnection(csrv.ConnectionString);
-            OleDbDataAdapter accessAdapter = new OleDbDataAdapter(query, conn);
+            OleDbDataAdapter adapter = new OleDbDataAdapter(query, conn);
 			if(csrv.IsSQLProvider)
 			{
-				accessAdapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
-				accessAdapter.SelectCommand.Parameters.Add("@d2",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d2",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
 			}
 			else
 			{
-				accessAdapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
 			}
 
-            accessAdapter.Fill(mydataset);
-            DataTable botTable = mydataset.Tables[0];
+            adapter.Fill(mydataset);
+            DataTable statsTable = mydataset.Tables[0];
 
             ServerChartControl.Charts.Clear();
             ServerChartControl.ChartTitle.Text = "Monthly Connection Graph";
-            if(botTable.Rows.Count>0)
+            if(statsTable.Rows.Count>0)
             {
                 int i;
-                for(i=0;i<botTable.Rows.Count;i++)
+                for(i=0;i<statsTable.Rows.Count;i++)
                 {
-                    double db = Convert.ToDouble(botTable.Rows[i]["logincount"]);
-                    logins[Convert.ToInt32(botTable.Rows[i]["day"])-1] = (float)db;
+                    double db = Convert.ToDouble(statsTable.Rows[i]["logincount"]);
+                    logins[Convert.ToInt32(statsTable.Rows[i]["day"])-1] = (float)db;
                 }
                 MyColumnChart bar1 = new MyColumnChart();
                 for(i=0;i<Convert.ToInt32(month_ht[StatsCalendarPopup.SelectedDate.Month]);i++)
@@ -747,29 +747,29 @@ namespace PelbeLix
 
             DataSet mydataset = new DataSet();
             OleDbConnection conn = new OleDbConnection(csrv.ConnectionString);
-            OleDbDataAdapter accessAdapter = new OleDbDataAdapter(query, conn);
+            OleDbDataAdapter adapter = new OleDbDataAdapter(query, conn);
 			if(csrv.IsSQLProvider)
 			{
-				accessAdapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("@d1",OleDbType.DBTimeStamp).Value = StatsCalendarPopup.SelectedDate;
 			}
 			else
 			{
-				accessAdapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
+				adapter.SelectCommand.Parameters.Add("[CheckDate]",OleDbType.Date).Value = StatsCalendarPopup.SelectedDate;
 			}
 
-            accessAdapter.Fill(mydataset);
-            DataTable botTable = mydataset.Tables[0];
+            adapter.Fill(mydataset);
+            DataTable statsTable = mydataset.Tables[0];
 
             ServerChartControl.Charts.Clear();
             ServerChartControl.ChartTitle.Text = "Yearly Connection Graph";
-            if(botTable.Rows.Count>0)
+            if(statsTable.Rows.Count>0)
             {
                 int i;
-                for(i=0;i<botTable.Rows.Count;i++)
+                for(i=0;i<statsTable.Rows.Count;i++)
                 {
-                    double db = Convert.ToDouble(botTable.Rows[i]["logincount"]);
+                    double db = Convert.ToDouble(statsTable.Rows[i]["logincount"]);
 
-                    logins[Convert.ToInt32(botTable.Rows[i]["month"])-1] = (float)db;
+                    logins[Convert.ToInt32(statsTable.Rows[i]["month"])-1] = (float)db;
                 }
                 MyColumnChart bar1 = new MyColumnChart();
                 for(i=0;i<12;i++)
