@@ -392,10 +392,10 @@ namespace PelbeLix
 							DataRow dr=MyDataSet.Tables[0].NewRow();
 							dr["Name"]				= ScriptsObject.GetScriptName(ScriptGUID);
 							dr["File Name"]			= ScriptsObject.GetScriptFileName(ScriptGUID);
-							// Start type 0 shows as Automatic and any other value as Manual. These
+							// The automatic start type shows as Automatic and any other value as Manual. These
 							// texts must match the dropdown items below and the strings compared
 							// in ScriptsDatagrid_UpdateCommand.
-							dr["Start Type"]		= ScriptsObject.GetStartType(ScriptGUID) == 0 ? "Automatic":"Manual";
+							dr["Start Type"]		= ScriptsObject.GetStartType(ScriptGUID) == (int)CServerScriptsClass.EXECUTION_START_TYPE.AUTOMATIC ? "Automatic":"Manual";
 							dr["Enabled"]			= ScriptsObject.GetEnableStatus(ScriptGUID) ? "True":"False";
 							dr["GUID"]				= ScriptGUID;	
 							MyDataSet.Tables[0].Rows.Add(dr);
@@ -634,7 +634,7 @@ namespace PelbeLix
 			ControlsUpdate();
 		}
 
-#region Domain Datagrid Hanldlers
+#region Domain Datagrid Handlers
 
 		public void DomainsDataGrid_UpdateCommand(object source, DataGridCommandEventArgs e)
 		{
@@ -661,7 +661,7 @@ namespace PelbeLix
 					// regardless.
 					if (string.Compare(Type.SelectedValue,"deny",true)==0)
 					{
-						RestrictionsObject.SetRestrictionType(GUID,1);
+						RestrictionsObject.SetRestrictionType(GUID,(int)CServerRestrictionsClass.RESTRICTION_TYPE.DENY_ACCESS);
 					}
 
 					if (string.Compare(Type.SelectedValue,"allow",true)==0)
@@ -880,7 +880,7 @@ namespace PelbeLix
 	
 		}
 
-#region IPExclusions Datagrid Hanldlers
+#region IPExclusions Datagrid Handlers
 
 		public void ExclusionsDatagrid_UpdateCommand(object source, DataGridCommandEventArgs e)
 		{
@@ -964,7 +964,7 @@ namespace PelbeLix
 #endregion
 
 
-#region Scripts Datagrid Hanldlers
+#region Scripts Datagrid Handlers
 
 		public void ScriptsDatagrid_UpdateCommand(object source, DataGridCommandEventArgs e)
 		{
