@@ -392,9 +392,9 @@ namespace PelbeLix
 							DataRow dr=MyDataSet.Tables[0].NewRow();
 							dr["Name"]				= ScriptsObject.GetScriptName(ScriptGUID);
 							dr["File Name"]			= ScriptsObject.GetScriptFileName(ScriptGUID);
-							// The automatic start type shows as Automatic and any other value as Manual. These
-							// texts must match the dropdown items below and the strings compared
-							// in ScriptsDatagrid_UpdateCommand.
+							// The automatic start type shows as Automatic and any other value as
+							// Manual. These texts must match the dropdown items below and the
+							// strings compared in ScriptsDatagrid_UpdateCommand.
 							dr["Start Type"]		= ScriptsObject.GetStartType(ScriptGUID) == (int)CServerScriptsClass.EXECUTION_START_TYPE.AUTOMATIC ? "Automatic":"Manual";
 							dr["Enabled"]			= ScriptsObject.GetEnableStatus(ScriptGUID) ? "True":"False";
 							dr["GUID"]				= ScriptGUID;	
